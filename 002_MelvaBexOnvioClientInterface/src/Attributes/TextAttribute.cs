@@ -1,0 +1,36 @@
+using System;
+using System.Linq;
+using MelvaBex.OnvioClientInterface.Enumerations;
+
+namespace MelvaBex.OnvioClientInterface.Attributes
+{
+	/// <summary>
+	/// Holds display text attached to an enum field, such as a header value or a validation
+	/// message.
+	/// </summary>
+	[AttributeUsage(AttributeTargets.Field)]
+	public sealed class TextAttribute : Attribute
+	{
+		public TextAttribute(string text)
+		{
+			if(string.IsNullOrWhiteSpace(text))
+				throw new ArgumentNullException("text");
+
+			Text = text;
+		}
+		public string Text { get; private set; }
+
+
+		/// <summary>
+		/// The member is always looked up on ValidationExceptionCode, whatever enum type the code
+		/// belongs to. A code from another enum, or a member with no Text attribute, throws instead
+		/// of returning null.
+		/// </summary>
+		public static string GetTextFromAttribute(Enum code)
+		{
+			var memberInfo = typeof(ValidationExceptionCode).GetMember(code.ToString());
+			var attributes = memberInfo.FirstOrDefault().GetCustomAttributes(typeof(TextAttribute), false);
+			return ((TextAttribute) attributes[0]).Text;
+		}
+	}
+}

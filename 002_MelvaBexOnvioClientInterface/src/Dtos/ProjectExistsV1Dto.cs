@@ -1,0 +1,22 @@
+using System.Collections.Generic;
+
+namespace MelvaBex.OnvioClientInterface.Dtos
+{
+    using MelvaBex.OnvioClientInterface.Dtos;
+    using Newtonsoft.Json;
+
+    public class ProjectExistsV1Dto
+    {
+        [JsonProperty("apiVersion")]
+        public string ApiVersion { get; set; }
+
+        [JsonProperty("id")]
+        public string Id { get; set; }
+
+        /// <summary>
+        /// One entry per project checked; null if the response omits "data".
+        /// </summary>
+        [JsonProperty("data")]
+        public IList<ProjectExistsV1DatumDto> Data { get; set; }
+    }
+}

@@ -1,0 +1,14 @@
+using System;
+
+namespace Cobalt.Infrastructure.Logging.Jms.QueueMiddleware
+{
+    /// <summary>
+    /// No access modifier, so it is internal and only this assembly can catch it by type.
+    /// </summary>
+    class ResponseTimeoutException : Exception
+    {
+        public ResponseTimeoutException(string explaination, Exception cause) : base(explaination, cause) { }
+
+        public ResponseTimeoutException(string explaination) : base(explaination) { }
+    }
+}
