@@ -27,8 +27,8 @@ namespace Cobalt.Infrastructure.Logging.Trmr
 
             initialized = false;
             // Removes the chaining setting this appender may have written into the process-wide
-            // app settings.
-            ConfigurationManager.AppSettings["TRMRComponentsAutomaticChaining"] = null;
+            // AppDomain data.
+            AppDomain.CurrentDomain.SetData("TRMRComponentsAutomaticChaining", null);
         }
 
         protected override void Append(LoggingEvent loggingEvent)
@@ -67,18 +67,18 @@ namespace Cobalt.Infrastructure.Logging.Trmr
         public bool requiresLayout() { return false; }
 
         /// <summary>
-        /// Writes into the process-wide app settings collection so other code can read it through
-        /// ConfigurationManager.
+        /// Writes into the process-wide AppDomain data (app settings are read-only at run time) so
+        /// other code can read it through AppDomain.CurrentDomain.GetData.
         /// </summary>
         public bool AutomaticChaining
         {
             set
             {
                 if (value) {
-                    ConfigurationManager.AppSettings["TRMRComponentsAutomaticChaining"] = "true";
+                    AppDomain.CurrentDomain.SetData("TRMRComponentsAutomaticChaining", "true");
                 }
                 else {
-                ConfigurationManager.AppSettings["TRMRComponentsAutomaticChaining"] = "false";
+                AppDomain.CurrentDomain.SetData("TRMRComponentsAutomaticChaining", "false");
                 }
             }
         }
