@@ -1,6 +1,5 @@
 using MelvaBex.SambaClientInterface.Dtos;
 using MelvaBex.SambaClientInterface.Enumerations;
-using MelvaBex.SambaClientInterface.Helpers;
 using MelvaBex.SambaClientInterface.PKCS;
 using MelvaBex.SambaClientInterface.Resources;
 using MelvaBex.SambaClientInterface.Shared;
