@@ -65,6 +65,8 @@ namespace MelvaBex.OnvioClientInterface.Enumerations {
         DocumentExistV1Post,
         [ServiceUri("/api/storage/v1/projects/{ProjectId}/documents")]
         DocumentV1Post,
+        [ServiceUri("/api/storage/v1/projects/{ProjectId}/documents/{DocumentId}")]
+        DocumentV1Delete,
         [ServiceUri("/api/storage/v1/resourcecheck")]
         StorageResourceCheckV1Get,
         [ServiceUri("/api/core/v1/resourcecheck")]

@@ -59,7 +59,9 @@ namespace MelvaBex.OnvioClientInterface.Repositories
         /// </summary>
         public virtual string CallWebApiAndAuthenticateIfNecessary(Uri url, HttpMethod httpMethod, Stream sourceStream, string sourceFileName, string sourceContentType)
         {
-            return this.CallWebApiAndAuthenticateIfNecessary(() => CallWebApi(url, httpMethod, sourceStream, sourceFileName, sourceContentType));
+            var buffer = new MemoryStream();
+            sourceStream.CopyTo(buffer);
+            return this.CallWebApiAndAuthenticateIfNecessary(() => CallWebApi(url, httpMethod, new MemoryStream(buffer.ToArray()), sourceFileName, sourceContentType));
         }
 
         public virtual T CallWebApi<T>(Uri url, HttpMethod httpMethod, string jsonRequest)
@@ -82,13 +84,17 @@ namespace MelvaBex.OnvioClientInterface.Repositories
 
                 HttpResponseMessage response = null;
 
-                // Only GET, POST and PUT are supported; any other verb throws ArgumentException
-                // before a request is sent.
+                // Only GET, DELETE, POST and PUT are supported; any other verb throws
+                // ArgumentException before a request is sent.
                 if (httpMethod == HttpMethod.Get)
                 {
                     // Blocks on the task result, so an HTTP failure arrives wrapped in an
                     // AggregateException.
                     response = httpClient.GetAsync(url).Result;
+                }
+                else if (httpMethod == HttpMethod.Delete)
+                {
+                    response = httpClient.DeleteAsync(url).Result;
                 }
                 else if (httpMethod == HttpMethod.Post || httpMethod == HttpMethod.Put)
                 {

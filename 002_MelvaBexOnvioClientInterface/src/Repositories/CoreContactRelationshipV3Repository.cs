@@ -93,7 +93,7 @@ namespace MelvaBex.OnvioClientInterface.Repositories
             // unlike the other calls in this class, and must match the URL template held on the
             // enum value.
             var url = UrlBuilder.GetUrlFromAttribute(this.SettingsProvider.OnvioRootUrl, OnvioServiceUrl.ContactRelationshipSideV2Get, urlArguments);
-            return this.CallWebApiAndAuthenticateIfNecessary<PagedItemsDto<ContactRelationshipSideV1Dto>>(url, HttpMethod.Get);
+            return this.CallWebApiAndAuthenticateIfNecessary<PagedItemsDto<ContactRelationshipSideV1Dto>>(url, HttpMethod.Get, null);
         }
 
         /// <summary>

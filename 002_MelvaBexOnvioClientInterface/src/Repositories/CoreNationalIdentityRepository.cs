@@ -46,7 +46,7 @@ namespace MelvaBex.OnvioClientInterface.Repositories
             var url = UrlBuilder.GetUrlFromAttribute(this.SettingsProvider.OnvioRootUrl, OnvioServiceUrl.NationalIdentityV1Get, urlArguments);
             // This is a GET with no body. It returns a list because a contact can hold several
             // national identities.
-            return this.CallWebApiAndAuthenticateIfNecessary<IList<NationalIdentityV1Dto>>(url, HttpMethod.Get);
+            return this.CallWebApiAndAuthenticateIfNecessary<IList<NationalIdentityV1Dto>>(url, HttpMethod.Get, null);
         }
 
         /// <summary>

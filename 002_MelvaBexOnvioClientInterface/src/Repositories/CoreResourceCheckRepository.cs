@@ -31,7 +31,7 @@ namespace MelvaBex.OnvioClientInterface.Repositories
             // instead of null.
             var url = UrlBuilder.GetUrlFromAttribute(this.SettingsProvider.OnvioRootUrl, OnvioServiceUrl.CoreResourceCheckV1Get, new Dictionary<string, string>());
             // This is a GET with no body. The service's status is returned as a StatusV1Dto.
-            return this.CallWebApiAndAuthenticateIfNecessary<StatusV1Dto>(url, HttpMethod.Get);
+            return this.CallWebApiAndAuthenticateIfNecessary<StatusV1Dto>(url, HttpMethod.Get, null);
         }
     }
 }

@@ -86,5 +86,27 @@ namespace MelvaBex.OnvioClientInterface.Repositories
             // body. Nothing is returned to the caller.
             this.CallWebApiAndAuthenticateIfNecessary(url, HttpMethod.Post, sourceStream, sourceFileName, sourceContentType);
         }
+
+        /// <summary>
+        /// Deletes a document
+        /// </summary>
+        public void Delete(string projectId, string documentId)
+        {
+            /* Preconditions */
+            if (string.IsNullOrEmpty(projectId))
+            {
+                throw new ArgumentNullException(nameof(projectId));
+            }
+
+            if (string.IsNullOrEmpty(documentId))
+            {
+                throw new ArgumentNullException(nameof(documentId));
+            }
+
+            /* Method */
+            var urlArguments = new Dictionary<string, string> { { "{ProjectId}", projectId }, { "{DocumentId}", documentId } };
+            var url = UrlBuilder.GetUrlFromAttribute(this.SettingsProvider.OnvioRootUrl, OnvioServiceUrl.DocumentV1Delete, urlArguments);
+            this.CallWebApiAndAuthenticateIfNecessary<object>(url, HttpMethod.Delete, null);
+        }
     }
 }

@@ -4,7 +4,7 @@ using MelvaBex.OnvioClientInterface.Repositories;
 using MelvaBex.OnvioClientInterface.Repositories.Interfaces;
 using MelvaBex.OnvioClientInterface.Unity;
 using MelvaBex.OnvioClientInterface.Utilities;
-using Microsoft.Practices.Unity;
+using Unity;
 
 namespace MelvaBex.OnvioClientInterface.Unity
 {

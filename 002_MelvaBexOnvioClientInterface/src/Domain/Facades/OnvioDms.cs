@@ -8,7 +8,7 @@ using MelvaBex.OnvioClientInterface.Domain.Workflows.UploadDocument.Interfaces;
 using MelvaBex.OnvioClientInterface.Domain.Workflows.TryCredentials.Interfaces;
 using MelvaBex.OnvioClientInterface.Interfaces;
 using MelvaBex.OnvioClientInterface.Unity;
-using Microsoft.Practices.Unity;
+using Unity;
 using MelvaBex.OnvioClientInterface.Domain.Models;
 
 namespace MelvaBex.OnvioClientInterface.Domain.Facades

@@ -12,5 +12,9 @@ namespace MelvaBex.OnvioClientInterface.Repositories.Interfaces {
         /// Sends the stream's content under the given file name and content type.
         /// </summary>
         void Upload(string projectId, Stream sourceStream, string sourceFileName, string sourceContentType);
+        /// <summary>
+        /// Deletes one document of the project.
+        /// </summary>
+        void Delete(string projectId, string documentId);
     }
 }

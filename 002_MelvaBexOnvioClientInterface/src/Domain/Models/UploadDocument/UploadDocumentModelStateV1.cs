@@ -68,6 +68,15 @@ namespace MelvaBex.OnvioClientInterface.Domain.Models.UploadDocument
         }
 
         /// <summary>
+        /// Gets or sets the id of the document found with the same name.
+        /// </summary>
+        public string DocumentId
+        {
+            get;
+            set;
+        }
+
+        /// <summary>
         /// Gets or sets a value indicating whether the client center is enabled.
         /// </summary>
         public bool IsClientCenterEnabled

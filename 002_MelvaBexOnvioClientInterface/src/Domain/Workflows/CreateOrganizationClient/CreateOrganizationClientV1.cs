@@ -1,7 +1,7 @@
 using System;
 using MelvaBex.OnvioClientInterface.Domain.Components;
 using MelvaBex.OnvioClientInterface.Domain.Models.CreateOrganizationClient;
-using Microsoft.Practices.Unity;
+using Unity;
 using MelvaBex.OnvioClientInterface.Domain.Workflows.CreateOrganizationClient.Interfaces;
 
 

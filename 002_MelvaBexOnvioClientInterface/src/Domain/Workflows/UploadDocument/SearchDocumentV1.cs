@@ -28,6 +28,7 @@ namespace MelvaBex.OnvioClientInterface.Domain.Workflows.UploadDocument
             // Only one name is sent, so the first result is the only one. This step always sets
             // DocumentExists, which the workflow later casts to bool.
             state.DocumentExists = documentsExist.Data[0].Exists;
+            state.DocumentId = documentsExist.Data[0].Id;
             // Only an explicit false blocks duplicates. A null OverrideIfExists lets an existing
             // file be replaced.
             if (inputData.OverrideIfExists == false)

@@ -1,0 +1,6 @@
+namespace MelvaBex.CoreServices.Web.Models
+{
+    public class ContactSocialMediumV1Dto
+    {
+    }
+}

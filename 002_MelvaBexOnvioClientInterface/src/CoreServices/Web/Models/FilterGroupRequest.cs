@@ -1,0 +1,7 @@
+namespace MelvaBex.CoreServices.Web.Models
+{
+    public class FilterGroupRequest
+    {
+        public FilterItemRequest[] Items { get; set; }
+    }
+}

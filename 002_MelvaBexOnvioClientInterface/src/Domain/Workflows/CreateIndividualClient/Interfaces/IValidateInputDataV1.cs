@@ -1,0 +1,8 @@
+using MelvaBex.OnvioClientInterface.Domain.Models.CreateIndividualClient;
+
+namespace MelvaBex.OnvioClientInterface.Domain.Workflows.CreateIndividualClient.Interfaces
+{
+	public interface IValidateInputDataV1 : IBaseActivity<CreateIndividualClientModelV2, CreateIndividualClientStateV2>
+	{
+	}
+}

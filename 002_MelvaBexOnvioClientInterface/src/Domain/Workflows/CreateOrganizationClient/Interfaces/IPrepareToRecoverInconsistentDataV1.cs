@@ -1,0 +1,8 @@
+using MelvaBex.OnvioClientInterface.Domain.Models.CreateOrganizationClient;
+
+namespace MelvaBex.OnvioClientInterface.Domain.Workflows.CreateOrganizationClient.Interfaces
+{
+	public interface IPrepareToRecoverInconsistentDataV1 : IBaseActivity<CreateOrganizationClientModelV2, CreateOrganizationClientModelStateV2>
+	{
+	}
+}

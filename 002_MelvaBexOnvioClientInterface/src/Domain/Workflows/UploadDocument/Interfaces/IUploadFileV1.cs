@@ -1,0 +1,8 @@
+using MelvaBex.OnvioClientInterface.Domain.Models.UploadDocument;
+
+namespace MelvaBex.OnvioClientInterface.Domain.Workflows.UploadDocument.Interfaces
+{
+	public interface IUploadFileV1 : IBaseActivity<UploadDocumentModelV1, UploadDocumentModelStateV1>
+	{
+	}
+}
