@@ -1,0 +1,31 @@
+// Stand-in server: single sign-on into a vertical. The session gets a new one-time token; the URL names
+// the vertical and carries the token and the path asked for.
+using System;
+using System.Collections.Concurrent;
+using Newtonsoft.Json.Linq;
+
+namespace StandInServer
+{
+    public class SecuritySso : IService
+    {
+        public void Register(Server server)
+        {
+            server.Map("POST", "/api/security/v1/sso", Sso);
+        }
+
+        private static Response Sso(Request request)
+        {
+            var vertical = State.Str(request.Json, "Vertical");
+            if (string.IsNullOrWhiteSpace(vertical))
+                return Response.Text("A vertical is needed.", status: 400);
+
+            var ssoToken = State.NewToken();
+            request.State.Bag<ConcurrentDictionary<string, Session>>("sso")[ssoToken] = request.Session;
+            var root = request.Raw.Url.GetLeftPart(UriPartial.Authority);
+            return Response.Json(new JObject
+            {
+                ["Url"] = root + "/sso/" + Uri.EscapeDataString(vertical) + "?token=" + ssoToken + "&path=" + Uri.EscapeDataString(State.Str(request.Json, "Path") ?? ""),
+            });
+        }
+    }
+}
