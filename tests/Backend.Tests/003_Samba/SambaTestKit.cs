@@ -1,0 +1,62 @@
+using System.IO;
+using Ionic.Zip;
+using MelvaBex.SambaClientInterface;
+using MelvaBex.SambaClientInterface.Dtos;
+
+namespace Backend.Tests.Samba
+{
+    /// <summary>Reaches the protected members of the clients, as a subclass in the caller's code would.</summary>
+    public class PayslipsProbe : SambaPayslips
+    {
+        public string Validate(bool useCredentials, string token) => GetValidateToken(useCredentials, token);
+        public SessionBindings Bindings => SessionBindings;
+    }
+
+    public static class SambaTestKit
+    {
+        public const string Employer = "employer@example.com";
+        public const string Employee = "employee@example.com";
+        public const string Viewer = "viewer@example.com";
+
+        /// <summary>Sets the process-wide credentials the clients sign in with.</summary>
+        public static void SignInAs(string user, string password = null)
+        {
+            SambaCredentials.Instance.UserEmail = user;
+            SambaCredentials.Instance.UserPass = password ?? (user == Employer ? "Employer-1" : user == Employee ? "Employee-1" : "Viewer-1");
+        }
+
+        public static string TempDir()
+        {
+            var dir = Path.Combine(Path.GetTempPath(), "samba-tests-" + Path.GetRandomFileName());
+            Directory.CreateDirectory(dir);
+            return dir;
+        }
+
+        /// <summary>A one-page PDF (842 x 595 points).</summary>
+        public static byte[] Pdf()
+        {
+            var document = new PdfSharp.Pdf.PdfDocument();
+            var page = document.AddPage();
+            page.Width = PdfSharp.Drawing.XUnit.FromPoint(842);
+            page.Height = PdfSharp.Drawing.XUnit.FromPoint(595);
+            using (var stream = new MemoryStream())
+            {
+                document.Save(stream, false);
+                return stream.ToArray();
+            }
+        }
+
+        /// <summary>A zip holding a PDF under each name given.</summary>
+        public static string Zip(string dir, params string[] names)
+        {
+            var path = Path.Combine(dir, "payslips.zip");
+            using (var zip = new ZipFile())
+            {
+                foreach (var name in names)
+                    zip.AddEntry(name, Pdf());
+                zip.Save(path);
+            }
+            return path;
+        }
+    }
+}
