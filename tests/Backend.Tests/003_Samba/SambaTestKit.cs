@@ -25,9 +25,18 @@ namespace Backend.Tests.Samba
             SambaCredentials.Instance.UserPass = password ?? (user == Employer ? "Employer-1" : user == Employee ? "Employee-1" : "Viewer-1");
         }
 
+        /// <summary>The tests' own temp folder, emptied once per run.</summary>
+        private static readonly string Root = Path.Combine(Path.GetTempPath(), "backend-tests-003");
+
+        static SambaTestKit()
+        {
+            if (Directory.Exists(Root))
+                Directory.Delete(Root, true);
+        }
+
         public static string TempDir()
         {
-            var dir = Path.Combine(Path.GetTempPath(), "samba-tests-" + Path.GetRandomFileName());
+            var dir = Path.Combine(Root, Path.GetRandomFileName());
             Directory.CreateDirectory(dir);
             return dir;
         }

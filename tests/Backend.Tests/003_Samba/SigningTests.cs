@@ -22,6 +22,8 @@ namespace Backend.Tests.Samba
 {
     public class SigningTests
     {
+        private static readonly Lazy<(X509Certificate Certificate, AsymmetricKeyParameter Key)> Owner = new Lazy<(X509Certificate, AsymmetricKeyParameter)>(NewCertificate);
+
         /// <summary>A self-signed RSA certificate and its key.</summary>
         private static (X509Certificate Certificate, AsymmetricKeyParameter Key) NewCertificate()
         {
@@ -59,7 +61,7 @@ namespace Backend.Tests.Samba
         public void Pkcs12FilesAreBuiltFromACertificate()
         {
             var dir = TempDir();
-            var (certificate, key) = NewCertificate();
+            var (certificate, key) = Owner.Value;
             var cerPath = Path.Combine(dir, "owner.cer");
             File.WriteAllBytes(cerPath, certificate.GetRawCertData());
 
@@ -78,7 +80,7 @@ namespace Backend.Tests.Samba
         public void SignLocalDocumentWithAPfxAndWithAnX509Certificate2()
         {
             var dir = TempDir();
-            var (certificate, key) = NewCertificate();
+            var (certificate, key) = Owner.Value;
             var pfx = PKCS12.GeneratePFX(PKCS12.GeneratePkcs12("Secret-1", certificate, key), Path.Combine(dir, "owner.pfx"));
             var client = new SambaPayslips();
 
