@@ -11,6 +11,7 @@ namespace StandInServer
         {
             server.Map("POST", "/api/security/v[12]/sessions", SignIn, auth: false);
             server.Map("POST", "/api/security/v[12]/sessions/accounts/(?<account>[^/]+)", SignInToAccount);
+            server.Map("POST", "/v1/accounts", EcosystemSignIn, auth: false);
             server.Map("GET", "/api/security/v[12]/sessions", request => Response.Json(new JObject
             {
                 ["PrismGuid"] = State.Str(request.Session.User, "userId"),
@@ -23,6 +24,15 @@ namespace StandInServer
         {
             var session = request.State.SignIn(State.Str(request.Json, "username"), State.Str(request.Json, "password"));
             return session == null ? Response.Empty(401, "Unauthorized") : Response.Json(new JObject { ["LongToken"] = session.Token });
+        }
+
+        /// <summary>Ecosystem sign-in: the seeded user whose userId is the userCode, in the company named by the subscriberCode.</summary>
+        private static Response EcosystemSignIn(Request request)
+        {
+            var user = request.State.Items("users").OfType<JObject>().FirstOrDefault(u =>
+                State.Str(u, "userId") == State.Str(request.Json, "userCode") && State.Str(u, "companyId") == State.Str(request.Json, "subscriberCode"));
+            return user == null ? Response.Empty(401, "Unauthorized")
+                : Response.Json(new JObject { ["LongToken"] = request.State.NewSession(user, State.Str(user, "companyId"), State.Str(user, "contactId")).Token });
         }
 
         /// <summary>A token for one of the user's linked accounts: the session then works for that company.</summary>
