@@ -84,9 +84,10 @@ namespace MelvaBex.OnvioClientInterface {
                     HttpWebRequestWrapper.SetAuthorizationHeader(token);
 
                 if (SettingsProvider.UseProxy && SettingsProvider.ProxyUri != null) {
-                    HttpWebRequestWrapper.SetProxy(new WebProxy(SettingsProvider.ProxyUri) {
-                        Credentials = new NetworkCredential(SettingsProvider.ProxyUserName, SettingsProvider.ProxyUserPassword)
-                    });
+                    var proxy = new WebProxy(SettingsProvider.ProxyUri);
+                    if (!string.IsNullOrEmpty(SettingsProvider.ProxyUserName) || !string.IsNullOrEmpty(SettingsProvider.ProxyUserPassword))
+                        proxy.Credentials = new NetworkCredential(SettingsProvider.ProxyUserName, SettingsProvider.ProxyUserPassword);
+                    HttpWebRequestWrapper.SetProxy(proxy);
                 }
 
                 var bytes = Encoding.UTF8.GetBytes(JsonConvert.SerializeObject(body));
