@@ -6,6 +6,7 @@ using System.Threading.Tasks;
 using System.Web;
 using CymeDex.HelperClasses;
 using CymeDex.SecurityServices.DTOs;
+using MelvaBex.SambaClientInterface.Shared;
 
 namespace CymeDex.SecurityServices
 {

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using CymeDex.SOLRIFEN.DTOs;
 
 namespace CymeDex.DMS.DTOs
 {

@@ -1,3 +1,5 @@
+using CymeDex.SOLRIFEN.DTOs;
+
 namespace CymeDex.DMS.DTOs
 {
     /// <summary>

@@ -5,10 +5,11 @@ using System.Windows.Input;
 using System.Windows.Media;
 using CymeDex.DMS.Login.interfaces;
 using CymeDex.Properties;
-using HelperClasses = DMSEndpoint.HelperClasses;
 
 namespace CymeDex.DMS.Login
 {
+    using HelperClasses = DMSEndpoint.HelperClasses;
+
     public partial class LoginControl : UserControl, ILoginView
     {
         public LoginControl()

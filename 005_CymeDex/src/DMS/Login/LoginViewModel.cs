@@ -7,10 +7,11 @@ using System.Windows.Threading;
 using CymeDex.DMS.Login.interfaces;
 using CymeDex.Properties;
 using CymeDex.SecurityServices;
-using HelperClasses = DMSEndpoint.HelperClasses;
 
 namespace CymeDex.DMS.Login
 {
+    using HelperClasses = DMSEndpoint.HelperClasses;
+
     /// <summary>
     /// The credentials live in the model, so Username and Password here forward to it and raise
     /// change notifications.

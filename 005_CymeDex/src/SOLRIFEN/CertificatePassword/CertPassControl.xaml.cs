@@ -6,8 +6,8 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
 using MelvaBex.SambaClientInterface.PKCS;
-using CymeDex.SOLRIFEN.CertificatePassword.interfaces;
-using CymeDex.SOLRIFEN.DTOs;
+using CymeDex.DMS.CertificatePassword.interfaces;
+using CymeDex.DMS.DTOs;
 using CymeDex.SecurityServices;
 using CymeDex.SecurityServices.DTOs;
 
@@ -169,7 +169,7 @@ namespace CymeDex.SOLRIFEN.CertificatePassword
                     // The new key file is protected with the password just typed, and the upload
                     // sends the certificate's own expiration date with it.
                     var encodedByte = PKCS12.GeneratePkcs12(txt_Password.Password, cerFile); 
-                    await mainModel.UpdateCertificateStatus("CLOSED", "Certificate Generated", encodedByte, DateTime.Parse(cerFile.GetExpirationDateString()));
+                    await mainModel.UpdateCertificateStatus("CLOSED", "Certificate Generated", encodedByte, DateTime.Parse(cerFile.GetExpirationDateString()), 3);
                     mainModel.DownloadCertificate();
                     // The panel only returns to password entry after the status update and the
                     // download are done.
