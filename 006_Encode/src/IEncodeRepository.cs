@@ -1,0 +1,9 @@
+namespace Encode
+{
+    /// <summary>
+    /// The Encode service client; callers use <see cref="EncodeRepository"/> itself.
+    /// </summary>
+    public interface IEncodeRepository
+    {
+    }
+}
