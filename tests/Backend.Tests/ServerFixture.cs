@@ -10,7 +10,10 @@ namespace Backend.Tests
     {
         public StandInServer.Server Server { get; }
 
-        public string Root => ConfigurationManager.AppSettings["SambaServer"];
+        // Under Mono, AppSettings stops reading this file once System.Web's configuration is in place (a web-service
+        // client built by another test does that); the file itself is then read directly.
+        public string Root => ConfigurationManager.AppSettings["SambaServer"]
+                              ?? ConfigurationManager.OpenExeConfiguration(ConfigurationUserLevel.None).AppSettings.Settings["SambaServer"]?.Value;
 
         public ServerFixture()
         {
