@@ -1,0 +1,8 @@
+using Encode.PayslipsAPI.Interface;
+
+namespace Encode.PayslipsAPI
+{
+    public class CertificateSchemaEndpoint : ICertificateSchemaEndpoint
+    {
+    }
+}

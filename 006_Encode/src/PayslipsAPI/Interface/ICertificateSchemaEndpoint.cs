@@ -1,0 +1,6 @@
+namespace Encode.PayslipsAPI.Interface
+{
+    public interface ICertificateSchemaEndpoint
+    {
+    }
+}
