@@ -7,6 +7,7 @@ using Encode.PayslipsAPI;
 using Encode.PKCS;
 using Encode.Utilities;
 using Encode.XmlRequestEntities;
+using MelvaBex.SambaClientInterface.PKCS;
 using Newtonsoft.Json;
 using Org.BouncyCastle.Security.Certificates;
 using RecibosLink.Enums;
@@ -133,6 +134,7 @@ namespace RecibosLink
             SignListDocumentRequestDto = null;
             GenerateCertificateRequestDto = null;
             RequestCertificateRequestDto = null;
+            SignFileRequestDto = null;
             if (await AuthorizationSingleton.Instance.IsTokenValid())
                 handlePostLoginDisplay();
             else
@@ -205,6 +207,7 @@ namespace RecibosLink
             _view.OnCancel += OnCancel;
             _view.LogoutClicked += View_LogoutClicked;
             _view.HelpClicked += View_HelpClicked;
+            _view.ExitButtonClicked += View_ExitClicked;
         }
 
         private async void CheckAuthToken(Action a = null)
@@ -314,10 +317,6 @@ namespace RecibosLink
             _view.SuccessfulLoginResponse();
             _model.Token = AuthorizationSingleton.Instance.AuthorizationToken;
             PostLoginSuccessful();
-            // Replays the actions queued by CheckAuthToken while login was pending, then clears
-            // them so each runs once.
-            _model.PostponedActions.ForEach(a => a.Invoke());
-            _model.PostponedActions.Clear();
         }
 
         private async void PostLoginSuccessful()
@@ -347,6 +346,10 @@ namespace RecibosLink
                     _view.SetEmployee(_model.Employee);
                     _view.SetCertificateStatus(_model.CertificateRequestStatus);
                 }
+                // Replays the actions queued by CheckAuthToken while login was pending, then clears
+                // them so each runs once.
+                _model.PostponedActions.ForEach(a => a.Invoke());
+                _model.PostponedActions.Clear();
             }
             catch (Exception)
             {
@@ -595,6 +598,7 @@ namespace RecibosLink
             SignListDocumentRequestDto = null;
             GenerateCertificateRequestDto = null;
             RequestCertificateRequestDto = null;
+            SignFileRequestDto = null;
 
             ProcessArguments(s);
             Maximize();
@@ -1042,7 +1046,7 @@ namespace RecibosLink
                 _model.ContainerId = signDocumentRequest.FolderId;
                 _model.DocumentId = signDocumentRequest.DocumentId;
                 _model.DisagreementComment = signDocumentRequest.DisagreementComment;
-                _model.IsPatagonia = signDocumentRequest.IsPatagonia;
+                _model.IsTaltetix = signDocumentRequest.IsPatagonia;
                 await _model.DownloadDocument();
                 // Schema 2 signs directly, with no password prompt, and signing starts at once.
                 if (_model.CertificateRequestStatus.CertificateSchema.Id == DirectSignCertificateSchemaId)
@@ -1166,7 +1170,7 @@ namespace RecibosLink
                 _view.LoadingCertificate();
                 _model.ContainerId = signDocumentRequest.FolderId;
                 _model.DocumentId = signDocumentRequest.DocumentId;
-                _model.IsPatagonia = signDocumentRequest.IsPatagonia;
+                _model.IsTaltetix = signDocumentRequest.IsPatagonia;
 
                 await _model.DownloadDocumentDMSAsync(_model.ContainerId, _model.DocumentId);
 
@@ -1246,7 +1250,7 @@ namespace RecibosLink
                     {
                         // Sign, upload, then read back the stored metadata, which is what gets
                         // published.
-                        _model.SignDocumentEmployer(_model.IsPatagonia);
+                        _model.SignDocumentEmployer(_model.IsTaltetix);
                         await _model.UploadDocumentDMSAsync(_model.ContainerId, _model.DocumentId);
 
                         StorageV1Dto document = await _model.GetDocumentMetadataEmployerAsync(_model.ContainerId, _model.DocumentId);
@@ -1298,7 +1302,7 @@ namespace RecibosLink
                         DateOfExpiration = _model.CertificateRequestStatusCompany.ExpirationDate,
                         Expired = _model.CertificateRequestStatusCompany.ExpirationDate < DateTime.Now
                     };
-                    GenerateCertificateEncode();
+                    _view.ThreadDispatcher.Invoke(GenerateCertificateEncode);
                     break;
             }
         }

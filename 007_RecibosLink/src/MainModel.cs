@@ -23,6 +23,7 @@ using CymeDex.SecurityServices.DTOs;
 using Encode.PayslipsAPI;
 using Encode.PayslipsAPI.Enumerations;
 using Encode.PayslipsAPI.Interface;
+using MelvaBex.OnvioClientInterface.Utilities;
 using Newtonsoft.Json;
 using RecibosLink.Exceptions;
 using RecibosLink.HelperClasses;

@@ -5,6 +5,12 @@ using MelvaBex.OnvioClientInterface.Interfaces;
 
 namespace MelvaBex.OnvioClientInterface.Utilities {
     public class HttpHelper : IHttpHelper {
+        /// <summary>
+        /// Without settings, every client connects directly.
+        /// </summary>
+        public HttpHelper() {
+        }
+
         public HttpHelper(ISettingsProvider settingsProvider) {
             if (settingsProvider == null)
                 throw new ArgumentNullException(nameof(settingsProvider));
@@ -19,7 +25,7 @@ namespace MelvaBex.OnvioClientInterface.Utilities {
         /// ProxyUri when set, otherwise the system proxy chosen for the root URL.
         /// </summary>
         public HttpClient GetHttpClient() {
-            if (!SettingsProvider.UseProxy)
+            if (SettingsProvider == null || !SettingsProvider.UseProxy)
                 return new HttpClient();
 
             ICredentials credentials = null;

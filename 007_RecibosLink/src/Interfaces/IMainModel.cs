@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using CymeDex.SecurityServices.DTOs;
 using Encode.PayslipsAPI;
 using Encode.PayslipsAPI.Interface;
+using MelvaBex.OnvioClientInterface.Utilities;
 using RecibosLink.HelperClasses;
 using RecibosLink.HelperClasses.Interface;
 

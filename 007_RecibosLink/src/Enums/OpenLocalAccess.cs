@@ -1,0 +1,9 @@
+namespace RecibosLink.Enums
+{
+    /// <summary>The user's answer to opening local files.</summary>
+    public enum OpenLocalAccess
+    {
+        AccessDenied,
+        AccessGranted
+    }
+}

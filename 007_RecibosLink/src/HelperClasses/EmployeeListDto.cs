@@ -1,0 +1,9 @@
+using System.Collections.Generic;
+
+namespace RecibosLink.HelperClasses
+{
+    public class EmployeeListDto
+    {
+        public IEnumerable<EmployeeDto> Items { get; set; }
+    }
+}

@@ -1,0 +1,8 @@
+using System.ComponentModel;
+
+namespace RecibosLink.Interfaces
+{
+    public interface IModel : INotifyPropertyChanged
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace RecibosLink.Interfaces
+{
+    public interface IView
+    {
+    }
+}
