@@ -1,5 +1,5 @@
-// Stand-in server: a company's contact details (samba-contact) with its national identities; the CUIT
-// comes from the seeded company's taxId, masked all but its prefix and its last three digits.
+// Stand-in server: a company's contact details (samba-contact) with its national identities, address, phone and
+// e-mail; the CUIT comes from the seeded company's taxId.
 using System;
 using System.Linq;
 using System.Text.RegularExpressions;
@@ -27,9 +27,9 @@ namespace StandInServer
             if (!string.IsNullOrEmpty(taxId))
             {
                 var digits = Regex.Replace(taxId, "[^0-9]", "");
-                var shown = 0;
-                // "30-71234567-1" becomes "30-XXXXXX67-1": the first two and the last three digits stay.
-                var masked = new string(taxId.Select(ch => !char.IsDigit(ch) ? ch : (shown++ < 2 || shown > digits.Length - 3) ? ch : 'X').ToArray());
+                // Masked is the CUIT as written, with its dashes ("30-71234567-1"): the certificate request reads
+                // its digits from it.
+                var masked = taxId;
                 identities.Add(new JObject
                 {
                     ["Kind"] = new JObject { ["Id"] = "AR-CUIT", ["Name"] = "CUIT" },
@@ -47,6 +47,9 @@ namespace StandInServer
                     ["Id"] = State.Str(company, "id"),
                     ["CompanyName"] = State.Str(company, "name"),
                     ["NationalIdentitiesExpanded"] = identities,
+                    ["Addresses"] = State.Get(company, "address") is JObject address ? new JArray(address.DeepClone()) : new JArray(),
+                    ["Phones"] = State.Str(company, "phone") is string phone ? new JArray(new JObject { ["PhoneNumber"] = phone }) : new JArray(),
+                    ["Emails"] = State.Str(company, "email") is string email ? new JArray(new JObject { ["Email"] = email }) : new JArray(),
                 },
             });
         }

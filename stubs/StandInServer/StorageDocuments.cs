@@ -71,7 +71,7 @@ namespace StandInServer
         }
 
         /// <summary>The file name of a Content-Disposition line: filename*=utf-8''..., or filename=, plain or =?utf-8?B?...?=.</summary>
-        private static string FileName(string disposition)
+        internal static string FileName(string disposition)
         {
             var values = disposition.Split(';').Select(p => p.Trim()).ToList();
             var star = values.FirstOrDefault(p => p.StartsWith("filename*=", StringComparison.OrdinalIgnoreCase));

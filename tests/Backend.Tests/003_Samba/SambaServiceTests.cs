@@ -168,8 +168,8 @@ namespace Backend.Tests.Samba
         public void CompanyTaxIdAndCanSign()
         {
             SignInAs(Employer);
-            Assert.Equal("30-XXXXXX67-1", new SambaPayslips().GetCompanyTaxId());
-            Assert.Equal("30-XXXXXX67-1", new SambaEFinancial().GetCompanyTaxId());
+            Assert.Equal("30-71234567-1", new SambaPayslips().GetCompanyTaxId());
+            Assert.Equal("30-71234567-1", new SambaEFinancial().GetCompanyTaxId());
             Assert.True(new SambaPayslips().CanSign());
             SignInAs(Viewer);
             Assert.False(new SambaPayslips().CanSign());
