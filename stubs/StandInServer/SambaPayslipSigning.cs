@@ -58,7 +58,7 @@ namespace StandInServer
                                                                                       && State.Str(d, "companyId") == request.Session.CompanyId).FirstOrDefault();
             if (document == null)
                 return Records.NotFound();
-            if (State.Str(data, "modifiedDate") != State.Str(document, "modifiedDate"))
+            if (Date(State.Get(data, "modifiedDate")) != Date(State.Get(document, "modifiedDate")))
                 return Response.Text("The document was modified after " + State.Str(data, "modifiedDate"), status: 409);
             if (string.IsNullOrEmpty(State.Str(data, "status")))
                 return Records.BadRequest("No status.");
@@ -70,6 +70,11 @@ namespace StandInServer
             }
             return null;
         }
+
+        /// <summary>A date sent or stored as text or read as a date; null when there is none.</summary>
+        private static DateTime? Date(JToken value) =>
+            value == null || value.Type == JTokenType.Null ? (DateTime?)null
+                : value.Type == JTokenType.Date ? ((DateTime)value).ToUniversalTime() : DateTime.Parse((string)value, null, System.Globalization.DateTimeStyles.RoundtripKind).ToUniversalTime();
 
         /// <summary>Publishes a document of an operation's batch and moves the operation's progress on.</summary>
         private static Response PublishInOperation(Request request)
