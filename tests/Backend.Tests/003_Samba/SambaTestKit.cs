@@ -1,3 +1,5 @@
+using System;
+using System.Diagnostics;
 using System.IO;
 using Ionic.Zip;
 using MelvaBex.SambaClientInterface;
@@ -25,13 +27,14 @@ namespace Backend.Tests.Samba
             SambaCredentials.Instance.UserPass = password ?? (user == Employer ? "Employer-1" : user == Employee ? "Employee-1" : "Viewer-1");
         }
 
-        /// <summary>The tests' own temp folder, emptied once per run.</summary>
-        private static readonly string Root = Path.Combine(Path.GetTempPath(), "backend-tests-003");
+        /// <summary>The tests' own temp folder, one per test process, removed when the process ends.</summary>
+        private static readonly string Root = Path.Combine(Path.GetTempPath(), "backend-tests-003-" + Process.GetCurrentProcess().Id);
 
         static SambaTestKit()
         {
-            if (Directory.Exists(Root))
-                Directory.Delete(Root, true);
+            EventHandler remove = (sender, e) => { if (Directory.Exists(Root)) Directory.Delete(Root, true); };
+            AppDomain.CurrentDomain.DomainUnload += remove;
+            AppDomain.CurrentDomain.ProcessExit += remove;
         }
 
         public static string TempDir()
