@@ -70,7 +70,8 @@ namespace Backend.Tests.CymeDexPart
             Assert.Equal((string)SeededUser(Employee)["contactId"], SecurityEndpoints.GetSessionBindings().ApplicationConfiguration["ContactId"]);
 
             var link = await SecurityEndpoints.CreateUrlSessionToken("/core/home.htm", true);
-            Assert.StartsWith(server.Root + "/staff/core/home.htm?token=", link);
+            Assert.StartsWith(server.Root + "/sso/StaffApplication?token=", link);
+            Assert.EndsWith("&path=/core/home.htm", link);
 
             auth.DeleteToken();
             Assert.Null(RegistryAccessor.ReadFromRegistry("UDSLongToken"));

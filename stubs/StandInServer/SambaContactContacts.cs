@@ -6,7 +6,7 @@ using Newtonsoft.Json.Linq;
 
 namespace StandInServer
 {
-    public class SambaContact : IService
+    public class SambaContactContacts : IService
     {
         public void Register(Server server)
         {
