@@ -9,6 +9,7 @@ using CymeDex;
 using CymeDex.DMS;
 using CymeDex.DMS.CertificatePassword;
 using CymeDex.DMS.CertificateSchema;
+using CymeDex.DMS.DTOs;
 using CymeDex.DMS.Login;
 using CymeDex.DMS.Login.interfaces;
 using CymeDex.SecurityServices;
@@ -61,13 +62,18 @@ namespace Backend.Tests.CymeDexPart
         [Fact]
         public async Task SignInChecksTheTokenAndDeletesIt()
         {
+            // a link names the company: the employee's own, reached through its home account
+            auth.CompanyId = HomeCompany;
             var login = Login(Employee, "Employee-1");
             await auth.CreateToken(login);
             Assert.True(login.Saved);
             Assert.Equal(auth.AuthorizationToken, RegistryAccessor.ReadFromRegistry("UDSLongToken"));
             Assert.True(await auth.IsTokenValid());
             Assert.Equal((string)SeededUser(Employee)["userId"], auth.UserId);
-            Assert.Equal((string)SeededUser(Employee)["contactId"], SecurityEndpoints.GetSessionBindings().ApplicationConfiguration["ContactId"]);
+            var contactId = SecurityEndpoints.GetSessionBindings().ApplicationConfiguration["ContactId"];
+            Assert.Equal((string)SeededUser(Employee)["contactId"], contactId);
+            var contact = new HttpClientWrapper().Get<Contact>($"{SaMBaEndpoint.Domain}/api/samba-contact/v1/contacts/{contactId}");
+            Assert.Equal("20-30123456-5", contact.NationalIdentitiesExpanded[0].Identity);
 
             var link = await SecurityEndpoints.CreateUrlSessionToken("/core/home.htm", true);
             Assert.StartsWith(server.Root + "/sso/StaffApplication?token=", link);
