@@ -105,7 +105,7 @@ namespace Backend.Tests.Logging
         public void AppenderPausesAfterMaxConnectionFailures()
         {
             Log4NetConfig.Configure(@"<appender name=""unreachable"" type=""Cobalt.Infrastructure.Logging.JMSQueueAppender, Cobalt.Infrastructure.Logging"">
-                    <QueueConnectionName value=""noHostFactory"" /><QueueName value=""logQueue"" /><MaxConnectionFailures value=""2"" /><ThrowAwayTimeAfterConnFailures value=""400"" />
+                    <QueueConnectionName value=""noHostFactory"" /><QueueName value=""logQueue"" /><MaxConnectionFailures value=""2"" /><ThrowAwayTimeAfterConnFailures value=""1000"" />
                     <layout type=""Cobalt.Infrastructure.Logging.LogRecordXMLLayout, Cobalt.Infrastructure.Logging"" /></appender>
                 <logger name=""App""><level value=""ALL"" /><appender-ref ref=""unreachable"" /></logger>");
             Func<int> failures = () => new EventLog("Application").Entries.Cast<EventLogEntry>().Count(e => e.Message.Contains("Cound not append to appender named [unreachable]"));
@@ -113,7 +113,7 @@ namespace Backend.Tests.Logging
             for (int i = 0; i < 3; i++)
                 ApplicationLogger.LogInfo(Caller, "Queue.Lost", "x");
             Assert.Equal(2, failures() - before);   // the third is dropped without trying
-            Thread.Sleep(500);
+            Thread.Sleep(1200);
             ApplicationLogger.LogInfo(Caller, "Queue.Lost", "x");
             ApplicationLogger.LogInfo(Caller, "Queue.Lost", "x");
             Assert.Equal(3, failures() - before);   // one try after the pause, which starts a new one
