@@ -48,6 +48,7 @@ namespace Backend.Tests.Logging
             Assert.All(records, r => Assert.Equal("TRMRTransaction", Value(r, "key")));
             Assert.All(records, r => Assert.Equal("Vertical", Value(r, "eventType")));
             Assert.Equal(new[] { "/api/v2/items?x=1", "/index.html" }, records.Select(r => Value(r, "uri")));
+            // Mono's pipeline has reset the status of its own 404 page by EndRequest, so only the 200 is checked.
             Assert.Equal(new[] { "200", "0" }, new[] { Value(records[1], "statusCode"), Value(records[1], "errorCount") });
             Assert.Equal("2", Value(records[0], "appApiVersion"));
             Assert.Equal("10.0.0.2", Value(records[0], "remoteAddress"));
