@@ -7,7 +7,7 @@ using MelvaBex.OnvioClientInterface.Domain.Facades;
 using MelvaBex.OnvioClientInterface.Domain.Models.CreateIndividualClient;
 using MelvaBex.OnvioClientInterface.Domain.Models.CreateOrganizationClient;
 using MelvaBex.OnvioClientInterface.Domain.Models.UploadDocument;
-using MelvaBex.OnvioClientInterface.Interfaces;
+using MelvaBex.SambaClientInterface;
 
 namespace Examples
 {
@@ -17,49 +17,13 @@ namespace Examples
     /// </summary>
     static class OnvioExample
     {
-        class Settings : ISettingsProvider
-        {
-            public string OnvioRootUrl => ConfigurationManager.AppSettings["SambaServer"] ?? "http://127.0.0.1:18080";
-            public string EcosystemIntegrationServiceUrl => OnvioRootUrl;
-            public string LanguageHttpHeader => "es-AR,es;q=0.8";
-            public string Language => "es-AR";
-            public string DefaultDocumentProjectName => "Payslips";
-            public string CountryId => "AR";
-            public string CountryName => "Argentina";
-            public string OrganizationContactDisplayAsFormat => "FULLNAME";
-            public string OrganizationContactEntityType => "ARCORPORATION";
-            public string IndividualContactDisplayAsFormat => "FAMILYGIVEN";
-            public string IndividualContactEntityType => "ARINDIVIDUAL";
-            public string ClientNameFormat => "FULLNAME";
-            public string IndividualContactAddressType => "HOME";
-            public IList<string> AcceptedCountries => new List<string> { "AR" };
-            public IList<string> AcceptedPhoneTypes => new List<string> { "HOME", "BUSINESS" };
-            public IList<string> AcceptedAddressTypes => new List<string> { "HOME", "BUSINESS" };
-            public bool UseProxy { get; set; }
-            public Uri ProxyUri { get; set; }
-            public string ProxyUserName { get; set; }
-            public string ProxyUserPassword { get; set; }
-            public bool ReplaceSpecialCharacters => false;
-            public string ToReplaceSpecialCharacters => "";
-            public string ToReplaceSpecialCharactersReplacement => "";
-            public bool UseCharacterExcludePattern => false;
-            public string CharacterExcludePattern => "";
-            public bool IsEcosystem => false;
-            public string EcosystemSubscriberId => null;
-            public string EcosystemUserId => null;
-        }
-
-        class Tokens : ITokenStorage
-        {
-            public string LongToken { get; set; }
-        }
-
         public static void Run(string[] args)
         {
             var user = args.Length > 0 ? args[0] : "employer@example.com";
             var password = args.Length > 1 ? args[1] : "Employer-1";
-            var tokens = new Tokens();
-            var dms = OnvioDms.CreateInstance(user, () => password, new Settings(), tokens);
+            var tokens = new SambaTokenStorage();
+            var settings = new SambaSettingsProvider(ConfigurationManager.AppSettings["SambaServer"]);
+            var dms = OnvioDms.CreateInstance(user, () => password, settings, tokens);
 
             dms.TryCredentials();
             Console.WriteLine("Signed in as " + user + ", long token " + tokens.LongToken.Substring(0, 8) + "...");

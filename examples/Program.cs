@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 
 namespace Examples
 {
@@ -14,8 +15,14 @@ namespace Examples
                 case "logging":
                     LoggingExample.Run(args);
                     return 0;
+                case "onvio":
+                    OnvioExample.Run(args.Skip(1).ToArray());
+                    return 0;
+                case "samba":
+                    SambaExample.Run(args.Skip(1).ToArray());
+                    return 0;
                 default:
-                    Console.Error.WriteLine("usage: Examples.exe logging");
+                    Console.Error.WriteLine("usage: Examples.exe logging|onvio|samba");
                     return 2;
             }
         }
