@@ -10,10 +10,7 @@ namespace Backend.Tests
     {
         public StandInServer.Server Server { get; }
 
-        // Under Mono, AppSettings stops reading this file once System.Web's configuration is in place (a web-service
-        // client built by another test does that); the file itself is then read directly.
-        public string Root => ConfigurationManager.AppSettings["SambaServer"]
-                              ?? ConfigurationManager.OpenExeConfiguration(ConfigurationUserLevel.None).AppSettings.Settings["SambaServer"]?.Value;
+        public string Root => ConfigurationManager.AppSettings["SambaServer"];
 
         public ServerFixture()
         {
