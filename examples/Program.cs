@@ -21,8 +21,11 @@ namespace Examples
                 case "samba":
                     SambaExample.Run(args.Skip(1).ToArray());
                     return 0;
+                case "encode":
+                    EncodeExample.Run(args.Skip(1).ToArray());
+                    return 0;
                 default:
-                    Console.Error.WriteLine("usage: Examples.exe logging|onvio|samba");
+                    Console.Error.WriteLine("usage: Examples.exe logging|onvio|samba|encode");
                     return 2;
             }
         }
