@@ -1,16 +1,6 @@
 using System;
 using System.Configuration;
 using System.Reflection;
-using System.Runtime.CompilerServices;
-
-namespace System.Runtime.CompilerServices
-{
-    /// <summary>Lets the compiler emit a module initializer for net48 (the attribute is not in that framework).</summary>
-    [AttributeUsage(AttributeTargets.Method, Inherited = false)]
-    internal sealed class ModuleInitializerAttribute : Attribute
-    {
-    }
-}
 
 namespace Backend.Tests
 {
@@ -22,7 +12,7 @@ namespace Backend.Tests
     /// </summary>
     internal static class MonoConfiguration
     {
-        [ModuleInitializer]
+        [System.Runtime.CompilerServices.ModuleInitializer]
         internal static void KeepAppSettings()
         {
             var field = typeof(ConfigurationManager).GetField("configSystem", BindingFlags.NonPublic | BindingFlags.Static);
