@@ -92,7 +92,7 @@ namespace Backend.Tests.Logging
         public void RandomPoolsShuffleTheirFactories()
         {
             var firsts = new HashSet<string>();
-            for (int i = 0; i < 9; i++)
+            for (int i = 0; i < 60 && firsts.Count < 2; i++)
             {
                 ConnectionManager.Manager.RefreshAll();
                 firsts.Add(ConnectionManager.Manager.GetConnection("poolRandom").ConnectionFactoryName);
