@@ -1,7 +1,8 @@
 // Stand-in server: the certificate status the payslip service keeps for each employee (State.Items
 // ("certificateStatuses")) and for each company (State.Items("companyCertificates")): the PKCS#12 or certificate
 // (base64), its expiry, the signing schema and the status. A first read of an employee without one stores an
-// empty status (no certificate, expiry 1900-01-01, schema none). Only an employer updates the company's.
+// empty status (no certificate, answered as empty bytes; expiry 1900-01-01; schema none). Only an employer
+// updates the company's.
 using System;
 using System.Linq;
 using Newtonsoft.Json.Linq;
@@ -64,6 +65,9 @@ namespace StandInServer
             {
                 var answer = (JObject)status.DeepClone();
                 answer["Expired"] = (State.Str(status, "Certificate") ?? State.Str(status, "CertificateBase64") ?? "") != "" && (DateTime)status[expiry] < DateTime.Now;
+                // An employee without a certificate gets empty bytes: the program writes them to its certificate file.
+                if (expiry == "DateOfExpiration" && answer["Certificate"].Type == JTokenType.Null)
+                    answer["Certificate"] = "";
                 return answer;
             }
         }

@@ -183,6 +183,11 @@ namespace Backend.Tests.Recibos
         public async Task CertificateRequestAndGeneration_KeepTheEmployeesStatus()
         {
             var model = SignIn(server, Employee);
+            var statuses = server.Server.State.Items("certificateStatuses");
+            lock (statuses)
+                statuses.Where(st => (string)st["EmployeeId"] == EmployeeId).ToList().ForEach(st => st.Remove());
+            model.DownloadCertificate();
+            Assert.Equal((0, "PENDING"), (model.CertificateRequestStatus.CertificateSchema.Id, model.CertificateRequestStatus.CertificateStatus.Code));
             model.SetCompany();
             model.SetCompanyEncode();
             model.SetEmployeeEncode();
