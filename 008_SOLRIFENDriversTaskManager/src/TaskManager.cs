@@ -315,7 +315,7 @@ namespace SOLRIFEN.Drivers.TaskManager
 
                 Log.Instance.WriteWithMethodName($"Checking for updates. Current installed version = {fileVersion.ToString()}", nameof(UpdateAvailable));
 
-                var remoteVersion = CymeDex.SOLRIFEN.PrintEndpoints.GetVersion();
+                var remoteVersion = CymeDex.DMS.PrintEndpoints.GetVersion();
 
                 if (null == remoteVersion)
                 {
