@@ -29,6 +29,12 @@ namespace Backend.Tests.TaskManagerPart
         private readonly string dir = Path.Combine(Path.GetTempPath(), "backend-tests-008-" + Guid.NewGuid().ToString("N"));
         private readonly CultureInfo culture = CultureInfo.CurrentCulture;
 
+        static TaskManagerTests()
+        {
+            // The tests' registry key, set before AuthorizationSingleton starts watching it.
+            RegistryAccessor.RootRegistryKey = @"Software\Backend.Tests\CymeDex";
+        }
+
         public TaskManagerTests(ServerFixture server)
         {
             this.server = server;
