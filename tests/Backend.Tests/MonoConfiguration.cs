@@ -2,6 +2,10 @@ using System;
 using System.Configuration;
 using System.Reflection;
 
+// Test classes share process-wide state (the configuration system below, log4net, the registry key of the
+// sign-in singleton): they run one after another.
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
 namespace Backend.Tests
 {
     /// <summary>
