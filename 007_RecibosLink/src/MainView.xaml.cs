@@ -82,6 +82,7 @@ namespace RecibosLink
         public void ForceLoginDisplay() => OnUi(() =>
         {
             Show(loginControl);
+            Loading(false);
             loginControl.ClearPasswordField();
             loginControl.setLoadingActive(false);
         });
@@ -119,7 +120,11 @@ namespace RecibosLink
 
         public void showCertificatePasswordViewFirst() => OnUi(() => ShowCertificatePassword(true));
 
-        public void showCertificateSchemaView(int schema) => OnUi(() => Show(certSchemaControl));
+        public void showCertificateSchemaView(int schema) => OnUi(() =>
+        {
+            Loading(false);
+            Show(certSchemaControl);
+        });
 
         public void SetEmployee(EmployeeDto employeeDto) => OnUi(() => txtName.Text = employeeDto?.Name);
 

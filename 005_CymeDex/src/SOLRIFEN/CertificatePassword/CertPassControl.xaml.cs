@@ -67,7 +67,7 @@ namespace CymeDex.SOLRIFEN.CertificatePassword
             txt_CerPath.Visibility = xShow;
             txt_Confirm_Password.Visibility = xShow;
             Lbl_Confirm_Password.Visibility = xShow;
-            Lbl_ForgotPass.Visibility = xShow;
+            Lbl_ForgotPass.Visibility = xShow == Visibility.Visible ? Visibility.Hidden : Visibility.Visible;
             // Regenerate mode pushes Submit and Cancel down below the certificate path box. Top
             // and bottom move by the same 63, from 149 and 100 to 212 and 37, so the label height
             // stays the same.
