@@ -6,6 +6,7 @@
 // top-left corner of the page with y growing downwards.
 using System.Drawing;
 using System.IO;
+using PdfSharp.Drawing;
 using PdfSharp.Pdf.IO;
 using Spire.Pdf.Security;
 
@@ -13,6 +14,7 @@ namespace Spire.Pdf
 {
     public class PdfDocument
     {
+        private const string EvaluationNotice = "Evaluation copy: created with an unlicensed Spire.PDF stand-in";
         private PdfSharp.Pdf.PdfDocument document;
 
         /// <summary>The pages of the loaded document.</summary>
@@ -31,14 +33,32 @@ namespace Spire.Pdf
             Pages = new PdfPageCollection(document);
         }
 
-        /// <summary>Writes the document; with a signature, the written file is signed.</summary>
+        /// <summary>
+        /// Writes the document; with a signature, the written file is signed. No licence key is
+        /// accepted, so every page first gets the evaluation notice, before it is signed.
+        /// </summary>
         public void SaveToFile(string filename)
         {
+            MarkUnlicensed();
             Signature?.Prepare(document);
             using (var output = new MemoryStream())
             {
                 document.Save(output, false);
                 File.WriteAllBytes(filename, output.ToArray());
+            }
+        }
+
+        /// <summary>Draws the one-line evaluation notice at the top of each page.</summary>
+        private void MarkUnlicensed()
+        {
+            SystemFontResolver.Install();
+            var font = new XFont(SystemFontResolver.FamilyName, 8);
+            foreach (PdfSharp.Pdf.PdfPage page in document.Pages)
+            {
+                using (var gfx = XGraphics.FromPdfPage(page, XGraphicsPdfPageOptions.Append))
+                {
+                    gfx.DrawString(EvaluationNotice, font, XBrushes.Red, new XPoint(4, 4), XStringFormats.TopLeft);
+                }
             }
         }
 
