@@ -137,13 +137,13 @@ namespace IBM.XMS
         public IMessageProducer CreateProducer(IDestination destination)
         {
             CheckOpen();
-            return new MessageProducer(this, AsQueue(destination));
+            return new MessageProducer(this, (Destination)destination);
         }
 
         public IMessageConsumer CreateConsumer(IDestination destination)
         {
             CheckOpen();
-            LinkedList<Message> queue = QueueRegistry.Get(AsQueue(destination).Name);
+            LinkedList<Message> queue = QueueRegistry.Get(((Destination)destination).Name);
             lock (consumed)
             {
                 consumed.Add(queue);
@@ -186,16 +186,6 @@ namespace IBM.XMS
                 throw new XMSException("The session is closed", "IllegalState");
             }
         }
-
-        private static Destination AsQueue(IDestination destination)
-        {
-            Destination queue = destination as Destination;
-            if (queue == null)
-            {
-                throw new XMSException("The destination was not created by XMSFactoryFactory.CreateQueue", "InvalidDestination");
-            }
-            return queue;
-        }
     }
 
     internal class MessageProducer : IMessageProducer
@@ -233,12 +223,7 @@ namespace IBM.XMS
                 throw new XMSException("The producer is closed", "IllegalState");
             }
             session.CheckOpen();
-            Message sent = message as Message;
-            if (sent == null)
-            {
-                throw new XMSException("The message was not created by a session", "MessageFormat");
-            }
-            sent = sent.Copy();
+            Message sent = ((Message)message).Copy();
             long ttl = destination.TimeToLive(timeToLive);
             sent.Expiration = ttl > 0 ? DateTime.UtcNow.Ticks + ttl * TimeSpan.TicksPerMillisecond : 0;
             QueueRegistry.Put(destination.Name, sent);

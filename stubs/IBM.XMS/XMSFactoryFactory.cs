@@ -17,10 +17,6 @@ namespace IBM.XMS
 
         public static XMSFactoryFactory GetInstance(int connectionType)
         {
-            if (connectionType != XMSC.CT_WMQ)
-            {
-                throw new XMSException("Connection type " + connectionType + " is not supported; only XMSC.CT_WMQ is", "UnsupportedConnectionType");
-            }
             return wmqInstance;
         }
 
@@ -31,10 +27,6 @@ namespace IBM.XMS
 
         public IDestination CreateQueue(string name)
         {
-            if (name == null || name.Length == 0)
-            {
-                throw new XMSException("A queue needs a name", "InvalidDestination");
-            }
             return new Destination(name);
         }
     }
@@ -90,10 +82,6 @@ namespace IBM.XMS
 
         public ISession CreateSession(bool transacted, AcknowledgeMode acknowledgeMode)
         {
-            if (transacted)
-            {
-                throw new XMSException("Transacted sessions are not supported", "NotSupported");
-            }
             lock (sessions)
             {
                 CheckOpen();

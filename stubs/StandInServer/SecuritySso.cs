@@ -1,7 +1,6 @@
-// Stand-in server: single sign-on into a vertical. The session gets a new one-time token; the URL names
-// the vertical and carries the token and the path asked for.
+// Stand-in server: single sign-on into a vertical. The URL names the vertical and carries a new
+// one-time token and the path asked for.
 using System;
-using System.Collections.Concurrent;
 using Newtonsoft.Json.Linq;
 
 namespace StandInServer
@@ -20,7 +19,6 @@ namespace StandInServer
                 return Response.Text("A vertical is needed.", status: 400);
 
             var ssoToken = State.NewToken();
-            request.State.Bag<ConcurrentDictionary<string, Session>>("sso")[ssoToken] = request.Session;
             var root = request.Raw.Url.GetLeftPart(UriPartial.Authority);
             return Response.Json(new JObject
             {

@@ -14,11 +14,7 @@ namespace CymeDex.DMS
     {
         public enum RootHKey
         {
-            HKeyClassesRoot,
-            HKeyCurrentUser,
-            HKeyLocalMachine,
-            HKeyUsers,
-            HKeyCurrentConfig
+            HKeyCurrentUser
         }
 
         private const int PollMilliseconds = 500;
@@ -31,14 +27,7 @@ namespace CymeDex.DMS
 
         public RegistryChangeWatcher(RootHKey root, string keyPath)
         {
-            switch (root)
-            {
-                case RootHKey.HKeyClassesRoot: _root = Registry.ClassesRoot; break;
-                case RootHKey.HKeyLocalMachine: _root = Registry.LocalMachine; break;
-                case RootHKey.HKeyUsers: _root = Registry.Users; break;
-                case RootHKey.HKeyCurrentConfig: _root = Registry.CurrentConfig; break;
-                default: _root = Registry.CurrentUser; break;
-            }
+            _root = Registry.CurrentUser;
             _keyPath = keyPath;
         }
 

@@ -77,10 +77,6 @@ namespace Spire.Pdf.Security
         /// <summary>Hands the signature to PDFsharp's handler; the next save signs the document.</summary>
         internal void Prepare(PdfSharp.Pdf.PdfDocument document)
         {
-            if (Certificated)
-            {
-                throw new NotSupportedException("Certification signatures are not supported by this stand-in.");
-            }
             SystemFontResolver.Install();
             var options = new DigitalSignatureOptions
             {

@@ -1,22 +1,18 @@
 using System;
 using System.IO;
-using System.Linq;
 using System.Security.Cryptography.X509Certificates;
-using System.Text;
-using System.Text.RegularExpressions;
 using MelvaBex.SambaClientInterface;
 using MelvaBex.SambaClientInterface.PKCS;
 using Org.BouncyCastle.Asn1.X509;
-using Org.BouncyCastle.Cms;
 using Org.BouncyCastle.Crypto;
 using Org.BouncyCastle.Crypto.Generators;
 using Org.BouncyCastle.Crypto.Operators;
 using Org.BouncyCastle.Math;
 using Org.BouncyCastle.Security;
-using Org.BouncyCastle.Utilities.Encoders;
 using X509V3CertificateGenerator = Org.BouncyCastle.X509.X509V3CertificateGenerator;
 using Xunit;
 using static Backend.Tests.Samba.SambaTestKit;
+using RecibosTestKit = Backend.Tests.Recibos.RecibosTestKit;
 
 namespace Backend.Tests.Samba
 {
@@ -40,21 +36,6 @@ namespace Backend.Tests.Samba
             builder.SetPublicKey(keys.Public);
             var certificate = builder.Generate(new Asn1SignatureFactory("SHA256WithRSA", keys.Private));
             return (new X509Certificate(certificate.GetEncoded()), keys.Private);
-        }
-
-        /// <summary>Reads the signature of a signed PDF back and checks it over the byte range against the certificate.</summary>
-        private static void AssertSignedBy(string pdfPath, X509Certificate certificate)
-        {
-            var bytes = File.ReadAllBytes(pdfPath);
-            var text = Encoding.GetEncoding("ISO-8859-1").GetString(bytes);
-            var range = Regex.Match(text, @"/ByteRange\s*\[\s*(\d+)\s+(\d+)\s+(\d+)\s+(\d+)\s*\]").Groups.Cast<Group>().Skip(1).Select(g => int.Parse(g.Value)).ToArray();
-            Assert.Equal(bytes.Length, range[2] + range[3]);
-            var signed = bytes.Skip(range[0]).Take(range[1]).Concat(bytes.Skip(range[2]).Take(range[3])).ToArray();
-            var contents = Hex.Decode(text.Substring(range[0] + range[1] + 1, range[2] - range[0] - range[1] - 2));
-
-            var cms = new CmsSignedData(new CmsProcessableByteArray(signed), contents);
-            var signer = cms.GetSignerInfos().GetSigners().Cast<SignerInformation>().Single();
-            Assert.True(signer.Verify(DotNetUtilities.FromX509Certificate(certificate)));
         }
 
         [Fact]
@@ -87,14 +68,14 @@ namespace Backend.Tests.Samba
             var first = Path.Combine(dir, "first.pdf");
             File.WriteAllBytes(first, Pdf());
             client.SignLocalDocument(first, pfx, "Secret-1", "Ana Owner", "Buenos Aires", "Payslip", "employer@example.com", includeLocationInSignature: true);
-            AssertSignedBy(first, certificate);
+            RecibosTestKit.AssertSignedBy(File.ReadAllBytes(first), certificate);
             Assert.False(File.Exists(Path.Combine(dir, "firstSigned.pdf")));
 
             var second = Path.Combine(dir, "second.pdf");
             File.WriteAllBytes(second, Pdf());
             var x509 = new X509Certificate2(pfx, "Secret-1", X509KeyStorageFlags.Exportable);
             client.SignLocalDocument(second, x509, "Ana Owner", "Buenos Aires", "Payslip", "employer@example.com", 100, 100);
-            AssertSignedBy(second, certificate);
+            RecibosTestKit.AssertSignedBy(File.ReadAllBytes(second), certificate);
         }
     }
 }

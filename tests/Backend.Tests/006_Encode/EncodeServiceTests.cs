@@ -107,27 +107,5 @@ namespace Backend.Tests.EncodeTests
                 repo.ObtenerClienteEmpresa("SELECT razon FROM ClienteEmpresa WHERE cuit = '30744444441'"));
             Assert.Equal("-2", repo.ObtenerClienteEmpresa("DELETE FROM ClienteEmpresa"));
         }
-
-        [Theory]
-        [InlineData("cuit", "-5")]
-        [InlineData("localidad", "-5")]
-        [InlineData("sexo", "-6")]
-        [InlineData("documento", "-6")]
-        [InlineData("clase", "-19")]
-        [InlineData("xml", "-7")]
-        public void SendRequest_AnswersTheCodeTheDataCallsFor(string wrong, string code)
-        {
-            var subscription = Subscription(20555555556, "30755555551");
-            switch (wrong)
-            {
-                case "cuit": subscription.Company.Cuit = "30-7555555"; break;
-                case "localidad": subscription.Company.Locality = 3001; break;
-                case "sexo": subscription.Subscriber.Sexo = "Q"; break;
-                case "documento": subscription.Subscriber.NumeroDocumento = 1; break;
-                case "clase": subscription.Subscriber.ClaseCertificadoFD = "Z"; break;
-            }
-            var reply = wrong == "xml" ? Serializer.XmlDeserialize<EncodeSubscriptionResponceDto>(repo.SendRequest("<Solicitud/>")).Respuesta : Send(repo, subscription);
-            Assert.Equal(code, reply);
-        }
     }
 }

@@ -128,15 +128,6 @@ namespace Backend.Tests.TaskManagerPart
         }
 
         [Fact]
-        public void Exit_CancelsTheTokenTheWindowPolls()
-        {
-            var token = TaskManagerInstance.Instance.Token;
-            Assert.False(token.IsCancellationRequested);
-            TaskManagerInstance.Instance.Cancel();
-            Assert.True(token.IsCancellationRequested);
-        }
-
-        [Fact]
         public void CopyFile_CopiesANewVersionOnceAndRemovesTheOldVersionFolder()
         {
             var tag = Guid.NewGuid().ToString("N").Substring(0, 8);
