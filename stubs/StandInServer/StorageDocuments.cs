@@ -38,6 +38,27 @@ namespace StandInServer
         {
             if (StorageProjects.Find(request, request["project"]) == null)
                 return Records.NotFound();
+            var error = ReadFilePart(request, out var name, out var contentType, out var content);
+            if (error != null)
+                return error;
+            if (Named(request, name) != null)
+                return Response.Text("A document named " + name + " exists.", status: 409);
+            var document = Records.Add(request.State.Items("documents"), new JObject
+            {
+                ["projectId"] = request["project"], ["name"] = name, ["contentType"] = contentType,
+                ["size"] = content.Length, ["content"] = Convert.ToBase64String(content),
+            });
+            return Response.Json(new JObject { ["data"] = State.Str(document, "id") }, 201);
+        }
+
+        /// <summary>
+        /// Reads the multipart/form-data part "file[]": its file name, content type and bytes. Gives the
+        /// 400 reply when the body is not multipart, has no such part, or the part has no file name.
+        /// </summary>
+        internal static Response ReadFilePart(Request request, out string name, out string contentType, out byte[] content)
+        {
+            name = contentType = null;
+            content = null;
             var boundary = (request.Header("Content-Type") ?? "").Split(';').Select(p => p.Trim())
                 .Where(p => p.StartsWith("boundary=", StringComparison.OrdinalIgnoreCase)).Select(p => p.Substring(9).Trim('"')).FirstOrDefault();
             if (boundary == null)
@@ -53,19 +74,10 @@ namespace StandInServer
                 var disposition = headers.FirstOrDefault(h => h.StartsWith("Content-Disposition:", StringComparison.OrdinalIgnoreCase)) ?? "";
                 if (!disposition.Contains("name=\"file[]\"") && !disposition.Contains("name=file[]"))
                     continue;
-                var name = FileName(disposition);
-                var content = Latin1.GetBytes(part.Substring(split + 4, part.Length - split - 6));
-                if (string.IsNullOrWhiteSpace(name))
-                    return Records.BadRequest("The file part has no file name.");
-                if (Named(request, name) != null)
-                    return Response.Text("A document named " + name + " exists.", status: 409);
-                var contentType = headers.FirstOrDefault(h => h.StartsWith("Content-Type:", StringComparison.OrdinalIgnoreCase))?.Substring(13).Trim();
-                var document = Records.Add(request.State.Items("documents"), new JObject
-                {
-                    ["projectId"] = request["project"], ["name"] = name, ["contentType"] = contentType,
-                    ["size"] = content.Length, ["content"] = Convert.ToBase64String(content),
-                });
-                return Response.Json(new JObject { ["data"] = State.Str(document, "id") }, 201);
+                name = FileName(disposition);
+                contentType = headers.FirstOrDefault(h => h.StartsWith("Content-Type:", StringComparison.OrdinalIgnoreCase))?.Substring(13).Trim();
+                content = Latin1.GetBytes(part.Substring(split + 4, part.Length - split - 6));
+                return string.IsNullOrWhiteSpace(name) ? Records.BadRequest("The file part has no file name.") : null;
             }
             return Records.BadRequest("No file[] part.");
         }

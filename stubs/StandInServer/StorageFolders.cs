@@ -5,15 +5,12 @@
 // 409 Conflict.
 using System;
 using System.Linq;
-using System.Text;
 using Newtonsoft.Json.Linq;
 
 namespace StandInServer
 {
     public class StorageFolders : IService
     {
-        private static readonly Encoding Latin1 = Encoding.GetEncoding(28591);
-
         public void Register(Server server)
         {
             const string document = "/api/storage/v1/folders/(?<folder>[^/]+)/documents/(?<document>[^/]+)";
@@ -57,34 +54,20 @@ namespace StandInServer
             var document = Find(request, request["folder"], request["document"]);
             if (document == null)
                 return Records.NotFound();
-            var boundary = (request.Header("Content-Type") ?? "").Split(';').Select(p => p.Trim())
-                .Where(p => p.StartsWith("boundary=", StringComparison.OrdinalIgnoreCase)).Select(p => p.Substring(9).Trim('"')).FirstOrDefault();
-            if (boundary == null)
-                return Records.BadRequest("Expected multipart/form-data.");
-
-            foreach (var part in Latin1.GetString(request.BodyBytes).Split(new[] { "--" + boundary }, StringSplitOptions.None))
+            var error = StorageDocuments.ReadFilePart(request, out var name, out var contentType, out var content);
+            if (error != null)
+                return error;
+            var others = Records.Where(request.State.Items("folderDocuments"), d => State.Str(d, "folderId") == State.Str(document, "folderId") && d != document);
+            if (others.Any(d => State.Str(d, "name") == name))
+                return Response.Empty(409, "Conflict");
+            lock (document)
             {
-                var split = part.IndexOf("\r\n\r\n", StringComparison.Ordinal);
-                var headers = split < 0 ? new string[0] : part.Substring(0, split).Split(new[] { "\r\n" }, StringSplitOptions.RemoveEmptyEntries);
-                var disposition = headers.FirstOrDefault(h => h.StartsWith("Content-Disposition:", StringComparison.OrdinalIgnoreCase)) ?? "";
-                if (!disposition.Contains("name=\"file[]\"") && !disposition.Contains("name=file[]"))
-                    continue;
-                var name = StorageDocuments.FileName(disposition);
-                if (string.IsNullOrWhiteSpace(name))
-                    return Records.BadRequest("The file part has no file name.");
-                var others = Records.Where(request.State.Items("folderDocuments"), d => State.Str(d, "folderId") == State.Str(document, "folderId") && d != document);
-                if (others.Any(d => State.Str(d, "name") == name))
-                    return Response.Empty(409, "Conflict");
-                lock (document)
-                {
-                    document["name"] = name;
-                    document["contentType"] = headers.FirstOrDefault(h => h.StartsWith("Content-Type:", StringComparison.OrdinalIgnoreCase))?.Substring(13).Trim();
-                    document["content"] = Convert.ToBase64String(Latin1.GetBytes(part.Substring(split + 4, part.Length - split - 6)));
-                    document["modifiedDate"] = DateTime.UtcNow.ToString("o");
-                    return Response.Json(Metadata(document));
-                }
+                document["name"] = name;
+                document["contentType"] = contentType;
+                document["content"] = Convert.ToBase64String(content);
+                document["modifiedDate"] = DateTime.UtcNow.ToString("o");
+                return Response.Json(Metadata(document));
             }
-            return Records.BadRequest("No file[] part.");
         }
     }
 }
