@@ -62,8 +62,8 @@ namespace MelvaBex.Bcl.Core.Common
                 throw new ArgumentException("'memberInfo' should have a DataMemberAttribute for this property");
             }
 
-            // Name is null when the attribute sets no explicit name.
-            return attribute.Name;
+            // Without an explicit name the data member is named after the member itself.
+            return attribute.Name ?? memberInfo.Name;
         }
 
         /// <summary>
@@ -93,7 +93,8 @@ namespace MelvaBex.Bcl.Core.Common
                 }
 
                 // Ensure the property name not only matches ignoring the case, also need to make sure the case is the same
-                if (ignoreCase && name != GetDataMemberName(member))
+                // as its data member name (the property's own name when it has no DataMemberAttribute)
+                if (ignoreCase && name != (member.IsDefined(typeof(DataMemberAttribute), false) ? GetDataMemberName(member) : member.Name))
                 {
                     return null;
                 }

@@ -81,10 +81,10 @@ namespace MelvaBex.Bcl.Core.Configuration
         {
             // Specify LogicalName for embedded resource in .csproj.
             string resourceName = assembly.GetName().Name + ".platformsettings.config"; 
-            // GetManifestResourceStream returns null when the resource is missing.
+            // GetManifestResourceStream returns null when the resource is missing; so are the settings then.
             using (var stream = assembly.GetManifestResourceStream(resourceName))
             {
-                return ConfigurationReader.Load(stream, "productSettings");
+                return stream == null ? null : ConfigurationReader.Load(stream, "productSettings");
             }
         }
 

@@ -8,6 +8,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using System.Reflection;
+using System.Runtime.CompilerServices;
 using System.Text;
 using MelvaBex.Bcl.Core.Exceptions;
 using MelvaBex.Bcl.Core.Extensions;
@@ -61,9 +62,10 @@ namespace MelvaBex.Bcl.Core.Diagnostics
 
         /// <summary>
         /// Points the SessionVerboseLoggingAppender file at the given session before writing, so
-        /// each session gets its own file; the file is only reopened when its name lacks the
-        /// session id.
+        /// each session gets its own file; the file is only reopened when it is not already that
+        /// session's file. One call at a time, as every session shares the appender.
         /// </summary>
+        [MethodImpl(MethodImplOptions.Synchronized)]
         public static void LogSessionVerbose(LogRecord logRecord, string sessionId)
         {
             try
@@ -73,7 +75,7 @@ namespace MelvaBex.Bcl.Core.Diagnostics
                 foreach (var fileAppender in
                     appenders.OfType<FileAppender>().Where(rfa => rfa.Name == "SessionVerboseLoggingAppender"))
                 {
-                    if (fileAppender.File.Contains(sessionId) == false)
+                    if (fileAppender.File.EndsWith("session_" + sessionId + "_xml.log", StringComparison.OrdinalIgnoreCase) == false)
                     {
                         const string keyword = "session_";
                         // Keeps the path up to and including "session_" and appends the id, e.g.
@@ -375,8 +377,7 @@ namespace MelvaBex.Bcl.Core.Diagnostics
 
             if(newKey.Length > MaxKeyLength)
             {
-                // Keeps MaxKeyLength - 1 characters, so a 150-character key becomes 99 characters.
-                newKey = newKey.Substring(0, MaxKeyLength - 1); // truncate keys longer than the max length
+                newKey = newKey.Substring(0, MaxKeyLength); // truncate keys longer than the max length
             }
 
             return newKey;

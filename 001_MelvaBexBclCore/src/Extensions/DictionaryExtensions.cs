@@ -67,9 +67,14 @@ namespace MelvaBex.Bcl.Core.Extensions
         {
             var result = new Dictionary<string, string>();
             // AllKeys can include a null key for values added without a name; Dictionary rejects
-            // null keys.
+            // null keys, so those values are skipped.
             foreach(var key in source.AllKeys)
             {
+                if (key == null)
+                {
+                    continue;
+                }
+
                 var values = source.GetValues(key);
                 // Only the first of several values for a key is kept, e.g. "a=1&a=2" gives "1".
                 result[key] = values.First();

@@ -2,9 +2,11 @@ using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;
 using System.IO;
+using System.Runtime.Serialization;
 using System.Text;
 using MelvaBex.Bcl.Core.Common;
 using MelvaBex.Bcl.Core.Configuration;
+using MelvaBex.Bcl.Core.Extensions;
 using MelvaBex.Bcl.Core.Utilities;
 using Xunit;
 
@@ -16,6 +18,12 @@ namespace Backend.Tests.BclCore
         {
             public string FirstName { get; set; }
             public int Count { get; set; }
+        }
+
+        public class Holder
+        {
+            [DataMember]
+            public Sample Inner { get; set; }
         }
 
         public class Settings
@@ -37,6 +45,16 @@ namespace Backend.Tests.BclCore
             Assert.Equal(2, serializer.Deserialize<Sample>(new MemoryStream(Encoding.UTF8.GetBytes(json))).Count);
             Assert.Throws<ArgumentException>(() => serializer.Deserialize<Sample>(""));
             Assert.Throws<ArgumentNullException>(() => serializer.Serialize<Sample>(null));
+        }
+
+        [Fact]
+        public void PropertyPathsAndQueryValuesAreReadByName()
+        {
+            // Inner's data member takes the property's name; Sample's properties have no DataMember.
+            Assert.Equal(2, ReflectionTools.GetPropertyInfoList(typeof(Holder), "Inner.FirstName", true).Count);
+            Assert.Null(ReflectionTools.GetPropertyInfoList(typeof(Holder), "inner.FirstName", true));
+            var query = System.Web.HttpUtility.ParseQueryString("a=1&a=2&flag");
+            Assert.Equal(new Dictionary<string, string> { { "a", "1" } }, query.AsDictionaryTakingOneValuePerKey());
         }
 
         [Fact]
