@@ -52,8 +52,8 @@ namespace CymeDex.SecurityServices
         }
 
         /// <summary>
-        /// Returns the LinkedAccountId of the first account whose CompanyId equals companyId; the
-        /// match is ordinal and case-sensitive.
+        /// Returns the LinkedAccountId of the first account whose CompanyId equals companyId, or
+        /// null when none does; the match is ordinal and case-sensitive.
         /// </summary>
         public static string GetLinkedAccountsByCompanyId(string companyId)
         {
@@ -65,7 +65,7 @@ namespace CymeDex.SecurityServices
                     .Get<List<AccountV1Dto>>(url)
                     .Where(x => x.CompanyId == companyId)                    
                     .FirstOrDefault()
-                    .LinkedAccountId;
+                    ?.LinkedAccountId;
         }
 
         /// <summary>
@@ -130,8 +130,9 @@ namespace CymeDex.SecurityServices
                     await new HttpClientWrapper(new JsonMediaTypeFormatter())
                         .PostAsync<SsoRequestDto, SsoResponseDto>(endpoint.ToString(), dto);
 
-            // A blank Url gives null; otherwise the link is URL-decoded before it is returned.
-            if (string.IsNullOrWhiteSpace(sso.Url))
+            // No result or a blank Url gives null; otherwise the link is URL-decoded before it is
+            // returned.
+            if (string.IsNullOrWhiteSpace(sso?.Url))
                 return null;
             else
                 return HttpUtility.UrlDecode(sso.Url);

@@ -93,7 +93,23 @@ namespace Backend.Tests.CymeDexPart
             await auth.CreateToken(Login(Employer, "Employer-1"));
             Assert.Equal(LinkedCompany, SecurityEndpoints.GetSessionBindings().CompanyId);
             Assert.Equal("1a1a1a1a-0000-4000-8000-000000000002", SecurityEndpoints.GetLinkedAccountsByCompanyId(LinkedCompany));
+            Assert.Null(SecurityEndpoints.GetLinkedAccountsByCompanyId("c0a80001-0000-4000-8000-000000000009"));
             Assert.True(await auth.IsTokenValid());
+        }
+
+        [Fact]
+        public async Task SsoWithoutAnAnswerGivesNoLink()
+        {
+            server.Server.Map("POST", "/no-answer/api/security/v1/sso", r => StandInServer.Response.Empty(), false);
+            auth.Domain = server.Root + "/no-answer";
+            try
+            {
+                Assert.Null(await SecurityEndpoints.CreateUrlSessionToken("/core/home.htm", true));
+            }
+            finally
+            {
+                auth.Domain = null;
+            }
         }
 
         [Fact]

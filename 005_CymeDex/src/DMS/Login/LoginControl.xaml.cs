@@ -49,6 +49,7 @@ namespace CymeDex.DMS.Login
             var loginViewModel = DataContext as ILoginViewModel;
             if (loginViewModel != null)
             {
+                loginViewModel.LoginFail -= loginViewModel_LoginFail;
                 loginViewModel.LoginFail += loginViewModel_LoginFail;
                 // The password is passed as the command parameter because PasswordBox.Password
                 // cannot be data-bound.

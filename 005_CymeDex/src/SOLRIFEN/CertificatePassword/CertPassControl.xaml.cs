@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
 using System.Windows;
 using System.Windows.Controls;
@@ -129,9 +130,8 @@ namespace CymeDex.SOLRIFEN.CertificatePassword
         /// </summary>
         /// <returns></returns>
         private bool ValidateCerFile() {
-            // Any error here, including a network failure, an unreadable file or a contact with no
-            // national identities, gives false, and the caller reports it as a bad certificate
-            // file.
+            // Only a file that cannot be read as a certificate gives false, which the caller reports
+            // as a bad certificate file; a failed contact lookup throws to the caller.
             try {
                 SessionBindings sessionBindings = SecurityEndpoints.GetSessionBindings();
                 HttpClientWrapper httpClient = new HttpClientWrapper();
@@ -147,7 +147,7 @@ namespace CymeDex.SOLRIFEN.CertificatePassword
                 string contactIdentityNumber = contact.NationalIdentitiesExpanded[0].Identity.Replace("-", string.Empty);
                 return cerIdentityNumber == contactIdentityNumber;
             }
-            catch { return false; }
+            catch (CryptographicException) { return false; }
         }
 
         /// <summary>
@@ -158,22 +158,29 @@ namespace CymeDex.SOLRIFEN.CertificatePassword
             // Submit has two meanings: in regenerate mode it builds and uploads a new key file,
             // otherwise it passes the password to the view model.
             if (btn_loadCertificate.Visibility == Visibility.Visible) {
-                if (ValidateNewPfxFields()) {
-                    // The model type is loaded by name at run time; it throws if that assembly or
-                    // type cannot be found, and nothing here catches it.
-                    dynamic mainModel = Activator.CreateInstance(Type.GetType("RecibosLink.MainModel, RecibosLink", true));
-                    mainModel.Token = SaMBaEndpoint.AuthorizationToken;
-                    mainModel.SessionBindings = SecurityEndpoints.GetSessionBindings();
-                    mainModel.SetEmployee();
-                    X509Certificate cerFile = new X509Certificate(txt_CerPath.Text);
-                    // The new key file is protected with the password just typed, and the upload
-                    // sends the certificate's own expiration date with it.
-                    var encodedByte = PKCS12.GeneratePkcs12(txt_Password.Password, cerFile); 
-                    await mainModel.UpdateCertificateStatus("CLOSED", "Certificate Generated", encodedByte, DateTime.Parse(cerFile.GetExpirationDateString()), 3);
-                    mainModel.DownloadCertificate();
-                    // The panel only returns to password entry after the status update and the
-                    // download are done.
-                    DoCancel();
+                // Any failure, from the contact lookup to the status update and the download, is
+                // shown to the user and leaves the panel in regenerate mode.
+                try {
+                    if (ValidateNewPfxFields()) {
+                        // The model type is loaded by name at run time; it throws if that assembly or
+                        // type cannot be found.
+                        dynamic mainModel = Activator.CreateInstance(Type.GetType("RecibosLink.MainModel, RecibosLink", true));
+                        mainModel.Token = SaMBaEndpoint.AuthorizationToken;
+                        mainModel.SessionBindings = SecurityEndpoints.GetSessionBindings();
+                        mainModel.SetEmployee();
+                        X509Certificate cerFile = new X509Certificate(txt_CerPath.Text);
+                        // The new key file is protected with the password just typed, and the upload
+                        // sends the certificate's own expiration date with it.
+                        var encodedByte = PKCS12.GeneratePkcs12(txt_Password.Password, cerFile); 
+                        await mainModel.UpdateCertificateStatus("CLOSED", "Certificate Generated", encodedByte, DateTime.Parse(cerFile.GetExpirationDateString()), 3);
+                        mainModel.DownloadCertificate();
+                        // The panel only returns to password entry after the status update and the
+                        // download are done.
+                        DoCancel();
+                    }
+                }
+                catch (Exception ex) {
+                    MessageBox.Show(ex.Message, Properties.Resources.ApplicationName, MessageBoxButton.OK, MessageBoxImage.Hand);
                 }
             }
             else {
