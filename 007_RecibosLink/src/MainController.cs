@@ -245,6 +245,9 @@ namespace RecibosLink
             changeMetadataFiles(AuthorizationSingleton.Instance.UserId);
 
             var sessionBindings = SecurityEndpoints.GetSessionBindings();
+            // An employer flag of an earlier session is cleared, because IsEmployer below is
+            // reached only when the Employee grant is absent.
+            _model.IsEmployerUser = false;
             // Access needs PayslipsSignature granted under SaMBa, plus either the Employee grant
             // or the Employer grant. The key checks come first, so IsEmployer is reached only once
             // the SaMBa entry is known to exist.
@@ -406,15 +409,16 @@ namespace RecibosLink
             _view.SuccessfulSubmitResponse();
             _model.certificatePassword = CertPass;
             // Employers are routed by single document versus list. Employees are routed by
-            // sign-file versus the switch in PostCertPassProces.
+            // sign-file versus the switch in PostCertPassProces. Each flow runs on this (UI)
+            // thread, because it shows message boxes and dialogs and updates the view.
             if (_model.IsEmployerUser)
                 if (currentProcess == SignListDocumentPrefix)
-                    await Task.Run(() => PostCertPassProcesListEmployerAsync());
+                    await PostCertPassProcesListEmployerAsync();
                 else
-                    await Task.Run(() => PostCertPassProcesEmployerAsync());
+                    await PostCertPassProcesEmployerAsync();
             else
                 if(currentProcess == SignFilePrefix)
-                    await Task.Run(() => PostCertPassFileProcessEmployeeAsync());
+                    await PostCertPassFileProcessEmployeeAsync();
                 else
                     PostCertPassProces();
         }
@@ -478,7 +482,14 @@ namespace RecibosLink
                     if(uploadDocSuccess == 1)
                     {
                         displayError(Resources.UploadingDocException);                        
-                        await UploadUnsignDocument();
+                        try
+                        {
+                            await UploadUnsignDocument();
+                        }
+                        catch (Exception)
+                        {
+                            // The upload error is shown above; a failed unsigned upload adds none.
+                        }
                         _view.SuccessfulSignProcess();
                     }                    
                     break;
@@ -494,7 +505,7 @@ namespace RecibosLink
             // schema goes to the Encode subscription request; any other schema only refreshes the
             // status shown.
             if (schema == CertificateSchemaType.WebService.ToString("D"))
-                RequestProcessEncode();
+                await RequestProcessEncode();
             else
             {
                 if (_model.IsEmployerUser)
@@ -522,8 +533,9 @@ namespace RecibosLink
                 _view.SetCertificateStatus(_model.CertificateRequestStatus);
             }
 
-            // Waits ten seconds on the calling thread before logging out and minimizing.
-            System.Threading.Thread.Sleep(10000);
+            // Waits ten seconds, without blocking the calling thread, before logging out and
+            // minimizing.
+            await Task.Delay(10000);
             LogOutAndMinimize();
         }
 
@@ -657,7 +669,7 @@ namespace RecibosLink
                 action();
         }
 
-        private async void RequestProcessEncode()
+        private async Task RequestProcessEncode()
         {
             _view.LoadingCertificate();
             try
@@ -703,9 +715,9 @@ namespace RecibosLink
                 var keyPair = PKCS10Generator.AsymentricCipherKeyPairGenerator(keyPairLenght);
                 string md5 = PKCS10Generator.GenerateRequest(distinguishedName, CryptographicProvider,
                     certificateRequestConfigString, keyPair);
-                // This call is not awaited. The status below is set to IN_PROGRESS without waiting
-                // for the upload to finish.
-                Task.Run(() => repo.UploadRequest(subscription.Subscriber.Cuil.ToString(),
+                // The upload is awaited, so a failure reaches the catch below and the status is
+                // set to IN_PROGRESS only after the request was uploaded.
+                await Task.Run(() => repo.UploadRequest(subscription.Subscriber.Cuil.ToString(),
                     subscription.Company.Cuit, EncodeCompanyID, md5, "B"));
                 verifyModelIntances();
                 await _model.UpdateCertificateStatus("IN_PROGRESS", "Certificate request send and waiting for approval", 3);
@@ -742,7 +754,7 @@ namespace RecibosLink
                 // subscription request.
                 if (_model.CertificateRequestStatus.CertificateSchema.Id == (int)CertificateSchemaType.WebService)
                 {
-                    RequestProcessEncode();
+                    await RequestProcessEncode();
                     return;
                 }
 
@@ -850,11 +862,10 @@ namespace RecibosLink
                 subscription.Subscriber.Domicilio = _model.Employee.PrimaryContactExpanded.Addresses.FirstOrDefault().AddressLine1;
 
             }
-            catch (Exception e)
+            catch (Exception)
             {
-                // Any failure shows its message and returns. subscription keeps whatever was
-                // assigned so far, and stays null if the CUIT lookup failed.
-                Utils.ShowMessage(e.Message);
+                // Any failure goes to the caller, which shows its message and sends nothing.
+                throw;
             }
         }
 
@@ -1114,7 +1125,7 @@ namespace RecibosLink
 
                 if (_model.CertificateRequestStatus.CertificateSchema.Id == (int)CertificateSchemaType.WebService)
                 {
-                    RequestProcessEncode();
+                    await RequestProcessEncode();
                     return;
                 }
 
@@ -1443,7 +1454,6 @@ namespace RecibosLink
                 {
                     _view.SuccessfulSubmitResponse();
                     await PostCertPassFileProcessEmployeeAsync();
-                    LogOutAndMinimize();
                     return;
                 }
 

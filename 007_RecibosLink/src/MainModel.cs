@@ -491,6 +491,7 @@ namespace RecibosLink
             // The signed copy is saved to the target path and the source is left as it was, so
             // UploadUnsignedDocument or DeleteDocument can still use it.
             doc.SaveToFile(PdfTargetPath);
+            doc.Close();
         }
 
         public async Task UploadDocument()
@@ -554,7 +555,7 @@ namespace RecibosLink
                                 // number are cut off and the new number is appended. For example,
                                 // with count 2, "S_recibo1.pdf" drops 4 + 1 characters to
                                 // "S_recibo" and becomes "S_recibo2.pdf".
-                                path = PdfTargetPath.Substring(0, PdfTargetPath.Length - 4 - count.ToString().Length) +
+                                path = PdfTargetPath.Substring(0, PdfTargetPath.Length - 4 - (count - 1).ToString().Length) +
                                        count + ".pdf";
                             }
 
@@ -811,7 +812,8 @@ namespace RecibosLink
                              select c;
 
                 var cuil = cuilEmployee.FirstOrDefault();
-                this.CertificateSubjectNameHint = cuil.Masked.Replace("-", string.Empty);
+                // Without an "AR-CUIL" identity there is no hint.
+                this.CertificateSubjectNameHint = cuil?.Masked.Replace("-", string.Empty);
             }
         }
 
@@ -998,6 +1000,7 @@ namespace RecibosLink
             sign.Certificated = false;
             sign.DocumentPermissions = PdfCertificationFlags.ForbidChanges;
             doc.SaveToFile(this.PdfTargetPath);
+            doc.Close();
         }
 
         public async System.Threading.Tasks.Task UploadDocumentDMSAsync(string containerId, string documentId)

@@ -81,6 +81,19 @@ namespace Backend.Tests.Recibos
         }
 
         [Fact]
+        public void TheSubjectHintIsTheEmployeesCuil_AndNoneWithoutOne()
+        {
+            var model = SignIn(server, Employee);
+            var identities = model.Employee.PrimaryContactExpanded.NationalIdentitiesExpanded;
+            model.SetCetificateSubjectNameHint(false);
+            Assert.Equal(identities.First(i => i.Kind.Id == "AR-CUIL").Masked.Replace("-", ""), model.CertificateSubjectNameHint);
+
+            identities.RemoveAll(i => i.Kind.Id == "AR-CUIL");
+            model.SetCetificateSubjectNameHint(false);
+            Assert.Null(model.CertificateSubjectNameHint);
+        }
+
+        [Fact]
         public void LinkPayloadsThatDoNotDecodeGiveEmptyRequests()
         {
             string Link(object payload) => Convert.ToBase64String(Encoding.UTF8.GetBytes(Newtonsoft.Json.JsonConvert.SerializeObject(payload)));
