@@ -22,13 +22,12 @@ namespace MelvaBex.OnvioClientInterface.Attributes
 
 
 		/// <summary>
-		/// The member is always looked up on ValidationExceptionCode, whatever enum type the code
-		/// belongs to. A code from another enum, or a member with no Text attribute, throws instead
-		/// of returning null.
+		/// The member is looked up on the code's own enum type. A member with no Text attribute
+		/// throws instead of returning null.
 		/// </summary>
 		public static string GetTextFromAttribute(Enum code)
 		{
-			var memberInfo = typeof(ValidationExceptionCode).GetMember(code.ToString());
+			var memberInfo = code.GetType().GetMember(code.ToString());
 			var attributes = memberInfo.FirstOrDefault().GetCustomAttributes(typeof(TextAttribute), false);
 			return ((TextAttribute) attributes[0]).Text;
 		}

@@ -5,16 +5,19 @@ using System.IO;
 using System.Linq;
 using System.Text;
 using MelvaBex.OnvioClientInterface;
+using MelvaBex.OnvioClientInterface.Attributes;
 using MelvaBex.OnvioClientInterface.Domain.Facades;
 using MelvaBex.OnvioClientInterface.Domain.Models.CreateIndividualClient;
 using MelvaBex.OnvioClientInterface.Domain.Models.CreateOrganizationClient;
 using MelvaBex.OnvioClientInterface.Domain.Models.UploadDocument;
+using MelvaBex.OnvioClientInterface.Domain.Workflows.UploadDocument.Interfaces;
 using MelvaBex.OnvioClientInterface.Exceptions;
 using MelvaBex.OnvioClientInterface.Interfaces;
 using MelvaBex.OnvioClientInterface.Repositories;
 using MelvaBex.OnvioClientInterface.Utilities;
 using Newtonsoft.Json.Linq;
 using StandInServer;
+using Unity;
 using Xunit;
 
 namespace Backend.Tests.Onvio
@@ -101,8 +104,8 @@ namespace Backend.Tests.Onvio
                 });
         }
 
-        private void Upload(string code, MemoryStream stream, string name, bool overrideIfExists = false) =>
-            dms.UploadDocument(new UploadDocumentModelV1 { ClientCode = code, SourceStream = stream, SourceFileName = name, SourceContentType = "application/pdf", OverrideIfExists = overrideIfExists });
+        private void Upload(string code, MemoryStream stream, string name, bool overrideIfExists = false, string contentType = "application/pdf") =>
+            dms.UploadDocument(new UploadDocumentModelV1 { ClientCode = code, SourceStream = stream, SourceFileName = name, SourceContentType = contentType, OverrideIfExists = overrideIfExists });
 
         private JObject Document(string code, string name)
         {
@@ -149,7 +152,7 @@ namespace Backend.Tests.Onvio
             Create(false, code);
             var client = Client(code);
             var contactId = Records.RefId(client, "PrimaryContact");
-            Assert.Equal("Ana, Lopez", State.Str(client, "Name"));
+            Assert.Equal("Lopez, Ana", State.Str(client, "Name"));
             Assert.Equal("Lopez, Ana", State.Str(Contact(contactId), "DisplayAs"));
             Assert.True((bool)Contact(contactId)["clientAccess"]);
             Assert.Equal("20-12345678-6", State.Str(Record("nationalIdentities", "contactId", contactId), "identity"));
@@ -172,24 +175,55 @@ namespace Backend.Tests.Onvio
         }
 
         [Theory]
-        [InlineData(false)]
-        [InlineData(true)]
-        public void UploadDocumentCreatesTheFolderWithPermissionAndUploads(bool organisation)
+        [InlineData(false, "application/pdf")]
+        [InlineData(true, "application/pdf")]
+        [InlineData(false, "application/octet-stream")]
+        [InlineData(true, "application/vnd.ms-excel")]
+        [InlineData(false, "image/svg+xml")]
+        [InlineData(false, "Application/PDF")]
+        public void UploadDocumentCreatesTheFolderWithPermissionAndUploads(bool organisation, string contentType)
         {
             var code = NewCode();
             Create(organisation, code);
             var bytes = Encoding.UTF8.GetBytes("%PDF-1.4 payslip " + code);
             var stream = new MemoryStream(bytes);
-            Upload(code, stream, "recibo.pdf");
+            Upload(code, stream, "recibo.pdf", contentType: contentType);
             var document = Document(code, "recibo.pdf");
             Assert.Equal(bytes, Convert.FromBase64String(State.Str(document, "content")));
-            Assert.Equal("application/pdf", State.Str(document, "contentType"));
+            Assert.Equal(contentType, State.Str(document, "contentType"));
             Assert.True(stream.CanRead);
             var mainId = Records.RefId(Client(code), "PrimaryContact");
             var member = organisation ? Records.RefId(Record("relationships", "ownerContactId", mainId), "Contact") : mainId;
             var permission = Record("projects", "primaryAssociationId", State.Str(Client(code), "id"))["permissions"].Single();
             Assert.Equal(member, State.Str(permission, "MemberId"));
             Assert.Equal("Contributor", State.Str(permission, "Role"));
+        }
+
+        [Fact]
+        public void TheFirstUploadWorkflowKeepsTheMainContactWhenNoPreferredContactIsRelated()
+        {
+            var code = NewCode();
+            Create(true, code);
+            var mainId = Records.RefId(Client(code), "PrimaryContact");
+            Record("relationships", "ownerContactId", mainId).Remove();
+            var settings = new Settings();
+            using (var container = MelvaBex.OnvioClientInterface.Unity.UnityConfig.GetConfiguredContainer().CreateChildContainer())
+            {
+                container.RegisterInstance<IAuthenticationProvider>(new AuthenticationProvider(settings, tokens, User, () => Password, new HttpWebRequestWrapper()));
+                container.RegisterInstance<ISettingsProvider>(settings);
+                container.Resolve<IUploadDocumentV1>().Execute(new UploadDocumentModelV1 { ClientCode = code, SourceStream = new MemoryStream(Encoding.UTF8.GetBytes("v1")), SourceFileName = "v1.pdf", SourceContentType = "application/pdf" }, new UploadDocumentModelStateV1());
+            }
+            Assert.Equal("v1", Encoding.UTF8.GetString(Convert.FromBase64String(State.Str(Document(code, "v1.pdf"), "content"))));
+            Assert.Equal(mainId, State.Str(Record("projects", "primaryAssociationId", State.Str(Client(code), "id"))["permissions"].Single(), "MemberId"));
+        }
+
+        private enum Header { [Text("application/json")] ApplicationJson, [Text("Header.Empty")] EmptyValue }
+
+        [Fact]
+        public void TextIsReadFromTheCodesOwnEnum()
+        {
+            Assert.Equal("application/json", TextAttribute.GetTextFromAttribute(Header.ApplicationJson));
+            Assert.Equal("Header.Empty", TextAttribute.GetTextFromAttribute(Header.EmptyValue));
         }
 
         [Theory]

@@ -22,8 +22,8 @@ namespace MelvaBex.OnvioClientInterface.Domain.Workflows.CreateIndividualClient
         {
             state.Client.Dto.CompanyId = state.CompanyId;
             state.Client.Dto.Code = inputData.ClientCode;
-            // Client name is first name, comma, last name; "Ann" and "Lee" give "Ann, Lee".
-            state.Client.Dto.Name = inputData.ContactFirstName + ", " + inputData.ContactLastName;
+            // Client name is last name, comma, first name; "Ann" and "Lee" give "Lee, Ann".
+            state.Client.Dto.Name = inputData.ContactLastName + ", " + inputData.ContactFirstName;
             state.Client.Dto.Lang = WorkflowEnvironment.SettingsProvider.Language;
             state.Client.Dto.PrimaryContact = new NamedReferenceDto { Id = state.MainContact.Id };
             state.Client.Dto.NameFormat = new NamedReferenceDto {Id = "FAMILYGIVENWITHSPOUSE"};

@@ -35,8 +35,8 @@ namespace MelvaBex.OnvioClientInterface.Domain.Workflows.CreateOrganizationClien
             state.RelatedContact.Dto.IsClientCenterEnabled = true;
             state.RelatedContact.Dto.IsConfidential = false;
 
-            // ContactEmail is null after Initialize unless GetRelatedContactV1 found a primary
-            // email, so this line needs that earlier lookup to have set it.
+            // ContactEmail is the primary email GetRelatedContactV1 found, or else the one
+            // CreateNewObjectsIfNeededV1 added, so it is set by the time this runs.
             state.ContactEmail.EmailAddress = inputData.ContactEmailAddress;
             state.ContactEmail.IsPrimary = true;
             state.ContactEmail.EmailType = new NamedReferenceDto { Id = "WORK" };

@@ -31,15 +31,16 @@ namespace MelvaBex.OnvioClientInterface.Domain.Workflows.UploadDocument
                 throw new EntityNotFoundException("ContactRelationshipSideV1Dto");
             }
 
-            // If the side exists but no relationship uses it, FirstOrDefault returns null and the
-            // next line throws NullReferenceException.
+            // If the side exists but no relationship uses it, the main contact set by
+            // GetMainContactV1 stays the permission holder.
             var relatedContacts =
                 WorkflowEnvironment.CoreContactRelationshipV3Repository.GetAll(state.CompanyId, state.MainContact.Id)
                     .Items
                     .Where(x => x.RelationshipSide.Id == relationshipSide.Id)
                     .FirstOrDefault();
 
-            state.PermissionContactId = relatedContacts.Contact.Id;
+            if (relatedContacts != null)
+                state.PermissionContactId = relatedContacts.Contact.Id;
         }
     }
 }

@@ -47,7 +47,7 @@ namespace MelvaBex.OnvioClientInterface.Domain.Workflows.UploadDocument
             {
                 validationExceptionDetails.Add(new EmptyValueDetail("inputData.SourceContentType"));
             }
-            else if (!Regex.Match(inputData.SourceContentType, "^[a-z|0-9]*\\/[a-z|0-9]*$").Success)
+            else if (!Regex.Match(inputData.SourceContentType, "^[a-zA-Z|0-9.+-]*\\/[a-zA-Z|0-9.+-]*$").Success)
             {
                 validationExceptionDetails.Add(new InvalidValueDetail("inputData.SourceContentType", inputData.SourceContentType));
             }
