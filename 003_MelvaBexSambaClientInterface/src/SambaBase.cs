@@ -80,12 +80,13 @@ namespace MelvaBex.SambaClientInterface
             ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls12;
 
             // Reads the configuration file that belongs to this assembly. If that file has no
-            // appSettings entries, the host application's Language setting is used instead.
+            // appSettings entries, the host application's Language setting is used instead; if it
+            // has entries but no Language, no language is set.
             var connectionString = ConfigurationManager.OpenExeConfiguration(System.Reflection.Assembly.GetExecutingAssembly().Location);
             var section = (System.Configuration.AppSettingsSection)(connectionString.GetSection("appSettings"));
 
             #region set custom language
-            var language = section.Settings.Count == 0 ? ConfigurationManager.AppSettings["Language"] : section.Settings["Language"].Value;
+            var language = section.Settings.Count == 0 ? ConfigurationManager.AppSettings["Language"] : section.Settings["Language"]?.Value;
 
             if (!string.IsNullOrWhiteSpace(language))
             {
@@ -444,6 +445,7 @@ namespace MelvaBex.SambaClientInterface
                     // sign-in above is used.
                     httpClient.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("UDSLongToken", SambaCredentials.Instance.UserToken[LinkedAccountId]?.LongToken);
                     response = httpClient.GetAsync(uri).Result;
+                    response.EnsureSuccessStatusCode();
                 }
                 else
                 {
@@ -455,7 +457,8 @@ namespace MelvaBex.SambaClientInterface
 
         /// <summary>
         /// Returns a new client for each call, and the caller disposes it. With UseProxy, it uses
-        /// ProxyUri when set, otherwise the system proxy chosen for the target Uri.
+        /// ProxyUri when set, otherwise the system proxy chosen for the target Uri (none when the
+        /// system sends the target direct).
         /// </summary>
         protected HttpClient GetHttpClient(Uri xWebUri)
         {
@@ -482,6 +485,10 @@ namespace MelvaBex.SambaClientInterface
                 else
                 {
                     var systemWebproxy = WebRequest.GetSystemWebProxy();
+                    // With no system proxy for the target the call goes direct, not through the
+                    // target itself.
+                    if (systemWebproxy.IsBypassed(xWebUri))
+                        return new HttpClient();
 
                     proxyHost = systemWebproxy.GetProxy(xWebUri).Host;
                     proxyPort = systemWebproxy.GetProxy(xWebUri).Port;

@@ -143,7 +143,7 @@ namespace MelvaBex.SambaClientInterface
         /// </summary>
         public string UploadDocumentsV2(string xJson, string xZIPFilePath, ref float total)
         {
-            int percent = 1;
+            int percent = 0;
             try
             {
                 TryCredentials();
@@ -162,9 +162,9 @@ namespace MelvaBex.SambaClientInterface
                     foreach (EmployeePayslipV1Dto employee in employeesList)
                     {
                         percent++;
-                        // percent is raised before it is used, so with 4 employees the first
-                        // upload reports 2*100/4=50. The result is integer division stored as a
-                        // float.
+                        // percent counts the employees sent so far, so with 4 employees the first
+                        // upload reports 1*100/4=25 and the last 100. The result is integer
+                        // division stored as a float.
                         total = (percent * 100) / employeesList.Count;
                         ZipFile createZip = GenerateNewZip(xZIPFilePath, employee.PayrollFileName);
 
@@ -250,7 +250,7 @@ namespace MelvaBex.SambaClientInterface
             bool isPatagonia = false,
             bool signCompany = false)
         {
-            int percent = 1;
+            int percent = 0;
 
             // IsIndexMigrated returns false on any error, so a failed check also triggers a
             // migration followed by a ten-second wait.
@@ -312,8 +312,7 @@ namespace MelvaBex.SambaClientInterface
                         {
                             // A failed upload is retried up to five times, five seconds apart.
                             // Setting r to 6 ends the loop after the first success. If all five
-                            // attempts fail, that employee adds nothing to processData, so it is
-                            // missing from both the counts and the employee list.
+                            // attempts fail, the employee is counted as failed with the last error.
                             for (int r = 1; r <= 5; r++)
                             {
                                 try
@@ -322,8 +321,18 @@ namespace MelvaBex.SambaClientInterface
                                     processData.Add(UploadDocumentsV3Task(data[employeeTask.Id], GenerateNewZip(xZIPFilePath, data[employeeTask.Id].PayrollFileName), isSignatureEnabled, isPatagonia, signCompany).Result);
                                     r = 6;
                                 }
-                                catch
+                                catch (Exception ex)
                                 {
+                                    if (r == 5)
+                                        processData.Add(new UploadEmployeeDocumentResponseV2Dto
+                                        {
+                                            Employees = new List<EmployeeUploadProcessV1Dto> { new EmployeeUploadProcessV1Dto
+                                            {
+                                                Employee = data[employeeTask.Id],
+                                                Processes = new List<ProcessInformationV1Dto> { new ProcessInformationV1Dto { ProcessName = Resources.Resources.UploadDocument, Status = Resources.Resources.StatusFail, ErrorMessage = ex.GetBaseException().Message } }
+                                            } },
+                                            Fails = 1
+                                        });
                                     continue;
                                 }
                             }
@@ -344,11 +353,11 @@ namespace MelvaBex.SambaClientInterface
                     response.Fails += processData.Sum(r => r.Fails);
                     response.Success += processData.Sum(r => r.Success);
 
-                    percent += employeeGroupSize;
-                    // percent starts at 1 and grows by the group size each round. The right-hand
+                    percent += employeeList.Count;
+                    // percent counts the employees of the groups sent so far. The right-hand
                     // side is integer arithmetic, so the fraction is dropped before it is stored
-                    // in the float. With 14 employees, the first two groups report 7*100/14=50 and
-                    // 13*100/14=92.
+                    // in the float. With 14 employees, the groups report 6*100/14=42,
+                    // 12*100/14=85 and 100.
                     total = (percent * 100) / employeesList.Count;
 
                     // xSuccess becomes true as soon as any employee in any group has succeeded.
@@ -553,31 +562,29 @@ namespace MelvaBex.SambaClientInterface
 
         /// <summary>
         /// Builds a zip holding only the entries whose name exactly equals payrollFileName. If
-        /// nothing matches, the zip has no entries but is still uploaded.
+        /// nothing matches, the zip has no entries but is still uploaded. The caller disposes it.
         /// </summary>
         private static ZipFile GenerateNewZip(string xZIPFilePath, string payrollFileName)
         {
             string fileName = @"payslip.zip";
-            using (ZipFile createZip = new ZipFile())
+            ZipFile createZip = new ZipFile();
+            createZip.Name = fileName;
+            using (ZipFile oldZip = ZipFile.Read(xZIPFilePath))
             {
-                createZip.Name = fileName;
-                using (ZipFile oldZip = ZipFile.Read(xZIPFilePath))
+                foreach (ZipEntry e in oldZip)
                 {
-                    foreach (ZipEntry e in oldZip)
+                    if (e.FileName == payrollFileName)
                     {
-                        if (e.FileName == payrollFileName)
+                        using (MemoryStream m = new MemoryStream())
                         {
-                            using (MemoryStream m = new MemoryStream())
-                            {
-                                e.Extract(m);
-                                createZip.AddEntry(e.FileName, m.ToArray());
-                            }
+                            e.Extract(m);
+                            createZip.AddEntry(e.FileName, m.ToArray());
                         }
                     }
-
-                    return createZip;
                 }
-            }            
+
+                return createZip;
+            }
         }
 
         /// <summary>
@@ -712,10 +719,11 @@ namespace MelvaBex.SambaClientInterface
 
         private void SignLocalDocument(string pdfSourcePath, PdfCertificate cert, string digitalSigner, string locationInfo, string reason, string contactInfo, bool includeLocationInSignature, float SignX = 630, float SignY = 470)
         {
+            PdfDocument doc = null;
             try
             {
                 //Create pdf document
-                PdfDocument doc = new PdfDocument();
+                doc = new PdfDocument();
                 //Load source pdf document
                 doc.LoadFromFile(pdfSourcePath);
 
@@ -751,9 +759,8 @@ namespace MelvaBex.SambaClientInterface
                 signature.Certificated = false;
                 signature.DocumentPermissions = PdfCertificationFlags.ForbidChanges;
 
-                // Every ".pdf" in the path is replaced, including any inside a folder name, not
-                // only the extension.
-                string filePath = pdfSourcePath.Replace(".pdf", "Signed.pdf");
+                // "Signed" goes before the file's extension, whatever its case.
+                string filePath = Path.Combine(Path.GetDirectoryName(pdfSourcePath), Path.GetFileNameWithoutExtension(pdfSourcePath) + "Signed" + Path.GetExtension(pdfSourcePath));
 
                 //Save pdf file
                 try
@@ -762,12 +769,9 @@ namespace MelvaBex.SambaClientInterface
                 }
                 catch (Exception ex)
                 {
-                    // A save error is ignored when the output file exists anyway. Only a missing
-                    // output file rethrows.
-                    if (!File.Exists(filePath))
-                    {
-                        throw ex;
-                    }
+                    // A save error always rethrows, even when an output file exists, so the
+                    // source is kept.
+                    throw ex;
                 }
                 doc.Close();
                 // The signed file replaces the source in place. The source is deleted before the
@@ -779,6 +783,8 @@ namespace MelvaBex.SambaClientInterface
             }
             catch (Exception ex)
             {
+                // The document is closed also when loading, signing or saving throws.
+                doc?.Close();
                 throw ex;
             }
 

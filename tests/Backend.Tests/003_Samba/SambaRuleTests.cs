@@ -1,4 +1,8 @@
 using System;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
 using MelvaBex.SambaClientInterface;
 using MelvaBex.SambaClientInterface.Dtos;
 using Newtonsoft.Json;
@@ -33,6 +37,35 @@ namespace Backend.Tests.Samba
             var noEmployee = result.Employees[2].Processes[0];
             Assert.Equal("There is an issue found or creating the employee.", noEmployee.ProcessName);
             Assert.Equal("Argument cannot be null or empty.: employeeId", noEmployee.ErrorMessage);
+        }
+
+        [Fact]
+        public void UseProxyWithNoSystemProxyForTheTargetGoesDirect()
+        {
+            var listener = TcpListener.Create(0);
+            listener.Start();
+            try
+            {
+                // By the machine's name: a loopback address would bypass any proxy anyway.
+                var uri = new Uri("http://" + Dns.GetHostName() + ":" + ((IPEndPoint)listener.LocalEndpoint).Port + "/ping");
+                using (var client = new PayslipsProbe { UseProxy = true }.Client(uri))
+                {
+                    var reply = client.GetAsync(uri);
+                    using (var socket = listener.AcceptTcpClient())
+                    using (var stream = socket.GetStream())
+                    {
+                        var requestLine = new StreamReader(stream).ReadLine();
+                        var ok = Encoding.ASCII.GetBytes("HTTP/1.1 200 OK\r\nContent-Length: 0\r\nConnection: close\r\n\r\n");
+                        stream.Write(ok, 0, ok.Length);
+                        Assert.Equal("GET /ping HTTP/1.1", requestLine);
+                    }
+                    Assert.True(reply.Result.IsSuccessStatusCode);
+                }
+            }
+            finally
+            {
+                listener.Stop();
+            }
         }
 
         [Fact]

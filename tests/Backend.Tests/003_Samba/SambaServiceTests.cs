@@ -136,6 +136,35 @@ namespace Backend.Tests.Samba
         }
 
         [Fact]
+        public void UploadDocumentsV3CountsAnEmployeeRefusedOnEveryTry()
+        {
+            SignInAs(Employer);
+            var zip = Zip(TempDir(), "v3-refused.pdf");
+            var json = JsonConvert.SerializeObject(new[] { new { EmployeeId = "v3-refused", PayrollFileName = "v3-refused.pdf" } });
+            float total = 0;
+            bool success = false;
+            string employees = null;
+            var limit = fixture.Server.State.Seed["payslipSaveLimit"];
+            limit["count"] = 0; // the service refuses every save (429)
+            string reply;
+            try
+            {
+                reply = new SambaPayslips().UploadDocumentsV3(json, zip, ref total, ref success, ref employees);
+            }
+            finally
+            {
+                limit["count"] = 5;
+            }
+
+            var result = JsonConvert.DeserializeObject<UploadEmployeeDocumentResponseV2Dto>(reply);
+            Assert.Equal((0, 1), (result.Success, result.Fails));
+            Assert.Equal("v3-refused", employees);
+            var process = result.Employees.Single().Processes.Single();
+            Assert.Equal("Fail", process.Status);
+            Assert.Contains("429", process.ErrorMessage);
+        }
+
+        [Fact]
         public void IndexMigration()
         {
             SignInAs(Employer);

@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Net.Http;
 using Ionic.Zip;
 using MelvaBex.SambaClientInterface;
 using MelvaBex.SambaClientInterface.Dtos;
@@ -12,6 +13,7 @@ namespace Backend.Tests.Samba
     {
         public string Validate(bool useCredentials, string token) => GetValidateToken(useCredentials, token);
         public SessionBindings Bindings => SessionBindings;
+        public HttpClient Client(Uri uri) => GetHttpClient(uri);
     }
 
     public static class SambaTestKit

@@ -48,12 +48,14 @@ namespace Backend.Tests.Samba
 
             new SambaPayslips().GeneratePfxFile(cerPath, "Secret-1", Path.Combine(dir, "fresh.pfx"));
             var fresh = new X509Certificate2(Path.Combine(dir, "fresh.pfx"), "Secret-1");
-            Assert.True(fresh.HasPrivateKey);
+            Assert.False(fresh.HasPrivateKey); // a certificate without its key gets no other key
             Assert.Equal(certificate.GetCertHashString(), fresh.Thumbprint);
 
             var withKey = PKCS12.GeneratePFX(PKCS12.GeneratePkcs12("Secret-2", certificate, key), Path.Combine(dir, "own"), "withKey");
             Assert.Equal(Path.Combine(dir, "own") + "\\withKey.pfx", withKey);
             Assert.True(new X509Certificate2(File.ReadAllBytes(withKey), "Secret-2").HasPrivateKey);
+            var own = new X509Certificate2(PKCS12.GeneratePkcs12("Secret-3", new X509Certificate2(withKey, "Secret-2", X509KeyStorageFlags.Exportable)), "Secret-3");
+            Assert.Equal(own.GetRSAPublicKey().ExportParameters(false).Modulus, own.GetRSAPrivateKey().ExportParameters(false).Modulus);
             Assert.Throws<DirectoryNotFoundException>(() => PKCS12.OpenPFX(Path.Combine(dir, "missing"), "withKey"));
         }
 
@@ -76,6 +78,29 @@ namespace Backend.Tests.Samba
             var x509 = new X509Certificate2(pfx, "Secret-1", X509KeyStorageFlags.Exportable);
             client.SignLocalDocument(second, x509, "Ana Owner", "Buenos Aires", "Payslip", "employer@example.com", 100, 100);
             RecibosTestKit.AssertSignedBy(File.ReadAllBytes(second), certificate);
+        }
+
+        [Fact]
+        public void SignLocalDocumentWithAnUpperCaseExtensionAndAFailedSave()
+        {
+            var dir = TempDir();
+            var (certificate, key) = Owner.Value;
+            var pfx = PKCS12.GeneratePFX(PKCS12.GeneratePkcs12("Secret-1", certificate, key), Path.Combine(dir, "owner.pfx"));
+            var client = new SambaPayslips();
+
+            var upper = Path.Combine(dir, "upper.PDF");
+            File.WriteAllBytes(upper, Pdf());
+            client.SignLocalDocument(upper, pfx, "Secret-1", "Ana Owner", "Buenos Aires", "Payslip", "employer@example.com");
+            RecibosTestKit.AssertSignedBy(File.ReadAllBytes(upper), certificate);
+            Assert.Single(Directory.GetFiles(dir, "upper*"));
+
+            // The save fails (a certificate without its key) beside an output file left from before: the source stays.
+            var source = Path.Combine(dir, "payslip.pdf");
+            var pdf = Pdf();
+            File.WriteAllBytes(source, pdf);
+            File.WriteAllBytes(Path.Combine(dir, "payslipSigned.pdf"), new byte[] { 37 });
+            Assert.ThrowsAny<Exception>(() => client.SignLocalDocument(source, new X509Certificate2(certificate.GetRawCertData()), "Ana Owner", "Buenos Aires", "Payslip", "employer@example.com"));
+            Assert.Equal(pdf, File.ReadAllBytes(source));
         }
     }
 }
