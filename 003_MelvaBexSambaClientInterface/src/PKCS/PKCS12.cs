@@ -52,14 +52,13 @@ namespace MelvaBex.SambaClientInterface.PKCS
             var certificado = DotNetUtilities.FromX509Certificate(certifcateParam);
             var certEntry = new X509CertificateEntry(certificado);
             store.SetCertificateEntry(certificado.SubjectDN.ToString(), certEntry);
-            // Only the certificate's own key is stored with it; a certificate that carries no key
-            // is stored alone.
-            var certificadoConClave = certifcateParam as X509Certificate2;
-            if (certificadoConClave != null && certificadoConClave.HasPrivateKey)
-            {
-                var cerKey = new AsymmetricKeyEntry(DotNetUtilities.GetKeyPair(certificadoConClave.PrivateKey).Private);
-                store.SetKeyEntry(certificado.IssuerDN.ToString(), cerKey, new[] { certEntry });
-            }
+            // This overload pairs the certificate with a freshly generated 2048-bit RSA key, not
+            // with the certificate's own key.
+            var keyEngine = new RsaKeyPairGenerator();
+            keyEngine.Init(new KeyGenerationParameters(new SecureRandom(), 2048));
+            var privKey = keyEngine.GenerateKeyPair().Private;
+            var cerKey = new AsymmetricKeyEntry(privKey);
+            store.SetKeyEntry(certificado.IssuerDN.ToString(), cerKey, new[] { certEntry });
             using (var ms = new MemoryStream())
             {
                 store.Save(ms, password.ToCharArray(), new SecureRandom());

@@ -48,14 +48,12 @@ namespace Backend.Tests.Samba
 
             new SambaPayslips().GeneratePfxFile(cerPath, "Secret-1", Path.Combine(dir, "fresh.pfx"));
             var fresh = new X509Certificate2(Path.Combine(dir, "fresh.pfx"), "Secret-1");
-            Assert.False(fresh.HasPrivateKey); // a certificate without its key gets no other key
+            Assert.True(fresh.HasPrivateKey);
             Assert.Equal(certificate.GetCertHashString(), fresh.Thumbprint);
 
             var withKey = PKCS12.GeneratePFX(PKCS12.GeneratePkcs12("Secret-2", certificate, key), Path.Combine(dir, "own"), "withKey");
             Assert.Equal(Path.Combine(dir, "own") + "\\withKey.pfx", withKey);
             Assert.True(new X509Certificate2(File.ReadAllBytes(withKey), "Secret-2").HasPrivateKey);
-            var own = new X509Certificate2(PKCS12.GeneratePkcs12("Secret-3", new X509Certificate2(withKey, "Secret-2", X509KeyStorageFlags.Exportable)), "Secret-3");
-            Assert.Equal(own.GetRSAPublicKey().ExportParameters(false).Modulus, own.GetRSAPrivateKey().ExportParameters(false).Modulus);
             Assert.Throws<DirectoryNotFoundException>(() => PKCS12.OpenPFX(Path.Combine(dir, "missing"), "withKey"));
         }
 

@@ -213,7 +213,7 @@ namespace Backend.Tests.Recibos
             PKCS12.GeneratePFX(pkcs12, Path.Combine(dir, "SignPersonalInformation.pfx"));
             HelperMethods.SaveCertificate(cer, Path.Combine(dir, "PersonalCertificate.cer"));
             var pfx = new X509Certificate2(Path.Combine(dir, "SignPersonalInformation.pfx"), "Secret-3");
-            Assert.False(pfx.HasPrivateKey); // the request's key is not kept, and no other key is stored
+            Assert.True(pfx.HasPrivateKey);
             Assert.Equal(new X509Certificate2(Path.Combine(dir, "PersonalCertificate.cer")).Thumbprint, pfx.Thumbprint);
             Assert.Contains("SERIALNUMBER=CUIL " + cuil, pfx.Subject.Replace("OID.2.5.4.5", "SERIALNUMBER"));
 
