@@ -244,9 +244,7 @@ namespace Cobalt.Infrastructure.Logging
         [System.Obsolete("Use isCustomerFacing(bool)")]
 		public void putCustomerError()
 		{
-			// This adds a null value, which IsCustomerFacing reads as false, but the key is still
-			// present, so the IsCustomerFacing setter will not add "Y" afterwards.
-			nameValues.Add("custErr", null);
+			IsCustomerFacing = true;
 		}
 
         public bool IsCustomerFacing

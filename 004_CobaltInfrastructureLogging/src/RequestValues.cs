@@ -53,8 +53,8 @@ namespace Cobalt.Infrastructure.Logging
 
         /// <summary>
         /// Picks the store for this call: the per-request dictionary in HttpContext.Items keyed by
-        /// the request-id header, or the thread dictionary when there is no context, no matching
-        /// item, or any exception while reading the request.
+        /// the request-id header, or the thread dictionary when there is no context or any
+        /// exception while reading the request.
         /// </summary>
         private static IDictionary<string,object> GetRequestData()
         {
@@ -78,11 +78,11 @@ namespace Cobalt.Infrastructure.Logging
                         HttpContext.Current.Items[requestToken] = new Dictionary<string, object>();
                     }
                     // This is null when the header arrived from the client but no dictionary was
-                    // stored under it, which falls back to thread storage instead of creating one.
+                    // stored under it yet, so one is created for this request then.
                     requestData = (IDictionary<string, object>)HttpContext.Current.Items[requestToken];
                     if (requestData == null)
                     {
-                        requestData = GetRequestValuesFromThread();
+                        HttpContext.Current.Items[requestToken] = requestData = new Dictionary<string, object>();
                     }
                 }
                 else
@@ -359,16 +359,20 @@ namespace Cobalt.Infrastructure.Logging
         public static void setHeader(String name, String value)
         {
             // getHeaders already creates and stores an empty collection, so the null branch below
-            // does not run through this path.
-            NameValueCollection headers = getHeaders();
-            if (headers == null)
+            // does not run through this path. The lock keeps concurrent work of one request from
+            // creating or changing the shared collection at the same time.
+            lock (requestValuesLock)
             {
-                headers = new NameValueCollection();
-                setHeaders(headers);
+                NameValueCollection headers = getHeaders();
+                if (headers == null)
+                {
+                    headers = new NameValueCollection();
+                    setHeaders(headers);
+                }
+                // Add appends, so setting the same name twice keeps both values as a comma-joined
+                // entry rather than replacing it.
+                headers.Add(name, value);
             }
-            // Add appends, so setting the same name twice keeps both values as a comma-joined
-            // entry rather than replacing it.
-            headers.Add(name, value);
         }
 
         /**
@@ -377,14 +381,18 @@ namespace Cobalt.Infrastructure.Logging
         public static void push()
         {
             // The stack is created lazily and lives in the same per-request or per-thread store as
-            // the values it saves.
-            Stack<RequestValuesStackItem> stack = (Stack<RequestValuesStackItem>)GetContextItem(STACK);
-            if (stack == null)
+            // the values it saves. The lock keeps concurrent work of one request from creating or
+            // changing the shared stack at the same time.
+            lock (requestValuesLock)
             {
-                stack = new Stack<RequestValuesStackItem>();
-                SetContextItem(STACK, stack);
+                Stack<RequestValuesStackItem> stack = (Stack<RequestValuesStackItem>)GetContextItem(STACK);
+                if (stack == null)
+                {
+                    stack = new Stack<RequestValuesStackItem>();
+                    SetContextItem(STACK, stack);
+                }
+                stack.Push(new RequestValuesStackItem(getTransactionGUID(), getParentGUID()));
             }
-            stack.Push(new RequestValuesStackItem(getTransactionGUID(), getParentGUID()));
         }
 
         /**
@@ -393,14 +401,17 @@ namespace Cobalt.Infrastructure.Logging
          */
         public static void pop()
         {
-            Stack<RequestValuesStackItem> stack = (Stack<RequestValuesStackItem>)GetContextItem(STACK);
-            // Popping an empty or absent stack leaves the current transaction and parent GUIDs
-            // unchanged.
-            if (stack != null && stack.Count != 0)
+            lock (requestValuesLock)
             {
-                RequestValuesStackItem stackItem = stack.Pop();
-                setTransactionGUID(stackItem.getTransactionGUID());
-                setParentGUID(stackItem.getParentGUID());
+                Stack<RequestValuesStackItem> stack = (Stack<RequestValuesStackItem>)GetContextItem(STACK);
+                // Popping an empty or absent stack leaves the current transaction and parent GUIDs
+                // unchanged.
+                if (stack != null && stack.Count != 0)
+                {
+                    RequestValuesStackItem stackItem = stack.Pop();
+                    setTransactionGUID(stackItem.getTransactionGUID());
+                    setParentGUID(stackItem.getParentGUID());
+                }
             }
         }
 
@@ -409,16 +420,19 @@ namespace Cobalt.Infrastructure.Logging
          */
         public static void flatten()
         {
-            Stack<RequestValuesStackItem> stack = (Stack<RequestValuesStackItem>)GetContextItem(STACK);
-            if (stack != null)
+            lock (requestValuesLock)
             {
-                // Each pop overwrites the GUIDs, so after the loop they hold the bottom item, the
-                // values saved by the first push.
-                while (stack.Count != 0)
+                Stack<RequestValuesStackItem> stack = (Stack<RequestValuesStackItem>)GetContextItem(STACK);
+                if (stack != null)
                 {
-                    RequestValuesStackItem stackItem = stack.Pop();
-                    setTransactionGUID(stackItem.getTransactionGUID());
-                    setParentGUID(stackItem.getParentGUID());
+                    // Each pop overwrites the GUIDs, so after the loop they hold the bottom item, the
+                    // values saved by the first push.
+                    while (stack.Count != 0)
+                    {
+                        RequestValuesStackItem stackItem = stack.Pop();
+                        setTransactionGUID(stackItem.getTransactionGUID());
+                        setParentGUID(stackItem.getParentGUID());
+                    }
                 }
             }
         }
@@ -858,9 +872,9 @@ namespace Cobalt.Infrastructure.Logging
                     if (jp != null)
                     {
                         String jo = jp.Value.ToString();
-                        // JToken.ToString can give a string wrapped in quotes; the outer pair is
-                        // stripped so the caller gets the bare text.
-                        if (jo.StartsWith("\"") && jo.EndsWith("\""))
+                        // A string value's ToString is already its bare text, quotes included; only
+                        // another token's text wrapped in quotes has the outer pair stripped.
+                        if (jp.Value.Type != JTokenType.String && jo.StartsWith("\"") && jo.EndsWith("\""))
                         {
                             jo = jo.Substring(1, jo.Length - 2);
                         }

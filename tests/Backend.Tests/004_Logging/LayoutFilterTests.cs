@@ -39,6 +39,16 @@ namespace Backend.Tests.Logging
         }
 
         [Fact]
+        public void ObsoleteCustomerErrorMarksTheRecordCustomerFacing()
+        {
+            var record = new LogRecord("Orders.Failed");
+#pragma warning disable CS0618
+            record.putCustomerError();
+#pragma warning restore CS0618
+            Assert.Contains("<custErr>Y</custErr>", record.getString(LogRecord.OUTPUT_TYPE.XML));
+        }
+
+        [Fact]
         public void ErrorWithAnExceptionIsLoggedOnce()
         {
             var path = Log4NetConfig.ConfigureFile(@"<layout type=""Cobalt.Infrastructure.Logging.LogRecordXMLLayout, Cobalt.Infrastructure.Logging"" />");

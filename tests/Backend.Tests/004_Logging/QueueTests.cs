@@ -4,6 +4,7 @@ using System.Diagnostics;
 using System.Linq;
 using System.Reflection;
 using System.Threading;
+using System.Threading.Tasks;
 using Cobalt.Infrastructure.Logging.Jms;
 using Cobalt.Infrastructure.Logging.Jms.QueueMiddleware;
 using MelvaBex.Bcl.Core.Diagnostics;
@@ -86,6 +87,33 @@ namespace Backend.Tests.Logging
                 ConnectionManager.NotifyOnError(connection, new MiddlewareException("queue manager went away"));
             }
             Assert.Equal(expected, string.Join(",", used));
+        }
+
+        [Fact]
+        public void ABacklogWithAnExpiredConnectionWaitsForTheCleanupWhenTheLastCheckIsOverdue()
+        {
+            var manager = ConnectionManager.Manager;
+            const BindingFlags Private = BindingFlags.NonPublic | BindingFlags.Instance;
+            var inactive = (List<Connection>)typeof(ConnectionManager).GetField("mInactiveConnections", Private).GetValue(manager);
+            Connection[] others;
+            lock (inactive) { others = inactive.ToArray(); inactive.Clear(); }   // the backlog is this test's own
+            try
+            {
+                for (int i = 0; i < 10; i++)
+                    ConnectionManager.NotifyOnError(manager.GetConnection("poolRandom"), new MiddlewareException("queue manager went away"));
+                typeof(Connection).GetField("mLastAccessed", Private).SetValue(inactive[0], DateTime.Now.AddMinutes(-3).Ticks);
+                typeof(ConnectionManager).GetField("mLastExpiryCheck", Private).SetValue(manager, DateTime.Now.AddSeconds(-45).Ticks);
+
+                var waiting = Task.Run(() => manager.GetConnection("poolRandom"));
+                waiting.Wait(1000);
+                // The cleanup pass closes the expired connection and wakes the waiting caller.
+                typeof(ConnectionManager).GetMethod("CheckInactiveConnections", Private).Invoke(manager, null);
+                Assert.NotNull(waiting.Result);
+            }
+            finally
+            {
+                lock (inactive) { inactive.ForEach(c => c.Close()); inactive.Clear(); inactive.AddRange(others); }
+            }
         }
 
         [Fact]

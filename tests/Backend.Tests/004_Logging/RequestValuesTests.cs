@@ -1,4 +1,7 @@
+using System.IO;
 using System.Threading.Tasks;
+using System.Web;
+using System.Web.Hosting;
 using Cobalt.Infrastructure.Logging;
 using Xunit;
 
@@ -46,6 +49,30 @@ namespace Backend.Tests.Logging
                 Assert.Equal("p1", RequestValues.getParentGUID());
                 RequestValues.pop();
                 Assert.Equal("t1", RequestValues.getTransactionGUID());
+            });
+        }
+
+        private class ServiceCall : SimpleWorkerRequest
+        {
+            public ServiceCall() : base("", "", TextWriter.Null) { }
+            public override string[][] GetUnknownRequestHeaders() => new[] { new[] { RequestValues.HEADER_REQUEST_ID, "i-caller" } };
+        }
+
+        [Fact]
+        public void ARequestArrivingWithItsIdKeepsItsOwnValuesOnEveryThread()
+        {
+            var context = new HttpContext(new ServiceCall());
+            OnOwnThread(() =>
+            {
+                RequestValues.setSessionID("earlier work");   // thread storage: no context yet
+                HttpContext.Current = context;
+                Assert.Null(RequestValues.getSessionID());
+                RequestValues.setSessionID("s-2");
+            });
+            OnOwnThread(() =>
+            {
+                HttpContext.Current = context;
+                Assert.Equal("s-2", RequestValues.getSessionID());
             });
         }
 

@@ -260,9 +260,8 @@ namespace Cobalt.Infrastructure.Logging.Jms.QueueMiddleware
                         long interval = (DateTime.Now.Ticks - mLastExpiryCheck)/TimeSpan.TicksPerMillisecond;
                         long maxSleep;
                         // maxSleep is 30 s minus the time since the last expiry check, when that
-                        // check was under a minute ago. Example: checked 10 s ago gives 20 s. At
-                        // 40 s to 60 s the result is negative.
-                        if (interval < 60000) {
+                        // check was under 30 s ago; otherwise 30 s. Example: checked 10 s ago gives 20 s.
+                        if (interval < 30000) {
                             maxSleep = 30000 - interval;
                         } else {
                             maxSleep = 30000;

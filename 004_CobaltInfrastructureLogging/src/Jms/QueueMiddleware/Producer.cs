@@ -63,6 +63,14 @@ namespace Cobalt.Infrastructure.Logging.Jms.QueueMiddleware
                     MQException exc = (MQException)e.LinkedException;
                     reason = Convert.ToString(exc.ReasonCode);
                 }
+                // No Producer exists to close a session that was already opened, so it is closed here.
+                try
+                {
+                    if (this.mSession != null) this.mSession.Close();
+                }
+                catch (Exception)
+                {
+                }
                 throw new MiddlewareException("Cannot open output queue " + mDestination.Name + " " + reason + " " + e.Message, e);
             }
         }
