@@ -108,17 +108,17 @@ namespace SOLRIFEN.Drivers.TaskManager
         }
 
         /// <summary>
-        /// Handlers were attached only when the notification had a callback, so they are detached
-        /// under the same condition.
+        /// Handlers are attached for every notification, so they are detached for every one; only
+        /// a notification with a callback is told how it ended.
         /// </summary>
         void SendNotificationResultsAndClearBallonTip(NotificationModel.NotificationResult result)
         {
             if (CurrentNotification.ResultCallback != null)
             {
                 CurrentNotification.ResultCallback(result);
-                appIcon.BalloonTipClicked -= AppIconOnBalloonTipClicked;
-                appIcon.BalloonTipClosed -= AppIconOnBalloonTipClosed;
             }
+            appIcon.BalloonTipClicked -= AppIconOnBalloonTipClicked;
+            appIcon.BalloonTipClosed -= AppIconOnBalloonTipClosed;
             CurrentNotification = null;
             appIcon.BalloonTipText = string.Empty;
             appIcon.BalloonTipTitle = string.Empty;
@@ -148,11 +148,10 @@ namespace SOLRIFEN.Drivers.TaskManager
                 appIcon.BalloonTipText = model.BodyMessage;
                 appIcon.BalloonTipTitle = model.Title;
                 appIcon.BalloonTipIcon = model.Icon;
-                if (model.ResultCallback != null)
-                {
-                    appIcon.BalloonTipClosed += AppIconOnBalloonTipClosed;
-                    appIcon.BalloonTipClicked += AppIconOnBalloonTipClicked;
-                }
+                // The handlers clear CurrentNotification when the balloon closes or is clicked,
+                // so they are attached whether or not the model has a callback.
+                appIcon.BalloonTipClosed += AppIconOnBalloonTipClosed;
+                appIcon.BalloonTipClicked += AppIconOnBalloonTipClicked;
                 // Convert.ToInt32 rounds the milliseconds and throws OverflowException for spans
                 // longer than int.MaxValue milliseconds.
                 appIcon.ShowBalloonTip(Convert.ToInt32(model.ShowTimeSpan.TotalMilliseconds));

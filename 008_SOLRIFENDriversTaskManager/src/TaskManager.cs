@@ -102,9 +102,9 @@ namespace SOLRIFEN.Drivers.TaskManager
                         }
                         catch (IOException ex)
                         {
-                            // Any other IOException escapes to the outer catch. Only this HResult
-                            // leads to another try, one second later.
-                            if (ex.HResult != -2147024864) throw;
+                            // Any other IOException, or this one on the last try, escapes to the
+                            // outer catch. Only this HResult leads to another try, one second later.
+                            if (ex.HResult != -2147024864 || i == MaxTries - 1) throw;
                             System.Threading.Thread.Sleep(1000);
                         }
                     }
@@ -120,7 +120,7 @@ namespace SOLRIFEN.Drivers.TaskManager
                             if (Directory.Exists(tempPath))
                             {
                                 Log.Instance.WriteWithMethodName($"Deleting old version directory {tempPath}", nameof(CopyFile));
-                                Directory.Delete(tempPath);
+                                Directory.Delete(tempPath, true);
                             }
                         }
                     }
@@ -231,6 +231,10 @@ namespace SOLRIFEN.Drivers.TaskManager
                 {
                     Console.WriteLine(e.Message);
                 }
+                finally
+                {
+                    process.Dispose();
+                }
             }
 
             return ret;
@@ -300,6 +304,11 @@ namespace SOLRIFEN.Drivers.TaskManager
             catch (IOException ioe)
             {
                 Log.Instance.WriteWithMethodName("ERROR - IOException thrown: " + ioe.Message, nameof(DumpDataToUIProcessCallBack));
+            }
+            catch (ObjectDisposedException)
+            {
+                // DumpDataToUIProcess disposed the pipe when its 5 s wait ended during the
+                // exchange, so the rest cannot be served.
             }
         }
 

@@ -187,5 +187,35 @@ class Child {
                 Thread.Sleep(100);
             Assert.Equal($"pipename:{pipeName} uicomponent:signer server:{server.Root}\nSIZE:16\n{{\"hello\":\"pipe\"}}", File.ReadAllText(output));
         }
+
+        [Fact]
+        public void DumpDataToUIProcess_OutlivesAChildThatAsksAfterTheWait()
+        {
+            // One program in two roles. As the host it runs DumpDataToUIProcess as the program does, where an
+            // exception on a thread-pool thread ends the process (the test runner lets such threads die quietly).
+            // As the child it connects and asks nothing, so the host's 5 s wait ends mid-exchange.
+            var program = Compile(Path.Combine(dir, "late.exe"), @"
+using System; using System.IO.Pipes; using System.Diagnostics; using System.Reflection; using System.Threading;
+class Late {
+    static int Main(string[] args) {
+        if (!args[0].StartsWith(""pipename:"")) {
+            var utils = Assembly.LoadFrom(args[0]).GetType(""SOLRIFEN.Drivers.TaskManager.Utils"");
+            var started = utils.GetMethod(""DumpDataToUIProcess"").Invoke(null, new object[] { typeof(Late).Assembly.Location, ""backendtests"" + Process.GetCurrentProcess().Id, null, ""{}"" });
+            Thread.Sleep(1000);
+            return (bool)started ? 0 : 1;
+        }
+        using (var pipe = new NamedPipeClientStream(""."", args[0].Substring(""pipename:"".Length) + ""_"" + Process.GetCurrentProcess().Id, PipeDirection.InOut)) {
+            pipe.Connect(5000);
+            pipe.Read(new byte[4], 0, 4);
+        }
+        return 0;
+    }
+}");
+            using (var host = Process.Start(new ProcessStartInfo(program, "\"" + typeof(Utils).Assembly.Location + "\"") { UseShellExecute = false }))
+            {
+                Assert.True(host.WaitForExit(30000));
+                Assert.Equal(0, host.ExitCode);
+            }
+        }
     }
 }
