@@ -76,15 +76,6 @@ namespace Backend.Tests.Samba
             var x509 = new X509Certificate2(pfx, "Secret-1", X509KeyStorageFlags.Exportable);
             client.SignLocalDocument(second, x509, "Ana Owner", "Buenos Aires", "Payslip", "employer@example.com", 100, 100);
             RecibosTestKit.AssertSignedBy(File.ReadAllBytes(second), certificate);
-        }
-
-        [Fact]
-        public void SignLocalDocumentWithAnUpperCaseExtensionAndAFailedSave()
-        {
-            var dir = TempDir();
-            var (certificate, key) = Owner.Value;
-            var pfx = PKCS12.GeneratePFX(PKCS12.GeneratePkcs12("Secret-1", certificate, key), Path.Combine(dir, "owner.pfx"));
-            var client = new SambaPayslips();
 
             var upper = Path.Combine(dir, "upper.PDF");
             File.WriteAllBytes(upper, Pdf());
