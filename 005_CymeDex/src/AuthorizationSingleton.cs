@@ -73,6 +73,7 @@ namespace CymeDex
             private set
             {
                 // only set and save if something actually changed
+                lock (RegistryAccessor.Sync)
                 if (value != _authorizationToken)
                 {
 
@@ -101,16 +102,20 @@ namespace CymeDex
         /// <summary>
         /// Updates the field directly rather than through the setter, so a change made by another
         /// process is never written back to the registry. Changed fires only when the stored value
-        /// differs from the cached one.
+        /// differs from the cached one. The value is read and taken under the lock the setter
+        /// writes under, so the notice of an older write cannot replace a newer token; Changed is
+        /// raised outside it, as its handlers wait on the UI thread.
         /// </summary>
         private void _registryWatcher_Changed(object sender, RegistryChangeEventArgs e)
         {
-            var newAuthToken = RegistryAccessor.ReadFromRegistry(_authCookieKey);
-            if (_authorizationToken != newAuthToken)
+            lock (RegistryAccessor.Sync)
             {
+                var newAuthToken = RegistryAccessor.ReadFromRegistry(_authCookieKey);
+                if (_authorizationToken == newAuthToken)
+                    return;
                 _authorizationToken = newAuthToken;
-                Changed?.Invoke(this, null);
             }
+            Changed?.Invoke(this, null);
         }
 
         /// <summary>

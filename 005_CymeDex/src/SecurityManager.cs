@@ -33,6 +33,7 @@ namespace CymeDex
         public static void WritePassToRegistry(byte[] password)
         {
             var protectedData = ProtectedData.Protect(password, null, DataProtectionScope.CurrentUser);
+            lock (RegistryAccessor.Sync)
             using (var key = Registry.CurrentUser.CreateSubKey(RegistryAccessor.RootRegistryKey))
             {
                 key.SetValue(PasswordValueName, protectedData, RegistryValueKind.Binary);
@@ -44,6 +45,7 @@ namespace CymeDex
         /// </summary>
         public static byte[] ReadPassFromRegistry()
         {
+            lock (RegistryAccessor.Sync)
             using (var key = Registry.CurrentUser.OpenSubKey(RegistryAccessor.RootRegistryKey))
             {
                 if (!(key?.GetValue(PasswordValueName) is byte[] protectedData))

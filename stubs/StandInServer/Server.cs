@@ -149,6 +149,8 @@ namespace StandInServer
 
             try
             {
+                // a body the route did not read would be taken for the next request on the connection
+                context.Request.InputStream.CopyTo(Stream.Null);
                 var output = context.Response;
                 output.StatusCode = response.Status;
                 if (response.Reason != null)

@@ -77,6 +77,7 @@ namespace CymeDex.DMS
         private Dictionary<string, string> ReadValues()
         {
             var values = new Dictionary<string, string>();
+            lock (RegistryAccessor.Sync)
             using (var key = _root.OpenSubKey(_keyPath))
             {
                 if (key == null)

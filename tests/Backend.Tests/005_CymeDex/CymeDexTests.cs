@@ -44,7 +44,8 @@ namespace Backend.Tests.CymeDexPart
         static CymeDexTests()
         {
             RegistryAccessor.RootRegistryKey = @"Software\Backend.Tests\CymeDex";
-            Registry.CurrentUser.DeleteSubKeyTree(RegistryAccessor.RootRegistryKey, false);
+            lock (RegistryAccessor.Sync)
+                Registry.CurrentUser.DeleteSubKeyTree(RegistryAccessor.RootRegistryKey, false);
         }
 
         public CymeDexTests(ServerFixture server)
@@ -155,6 +156,7 @@ namespace Backend.Tests.CymeDexPart
             };
             watcher.Start();
 
+            lock (RegistryAccessor.Sync)
             using (var key = Registry.CurrentUser.CreateSubKey(RegistryAccessor.RootRegistryKey))
                 key.SetValue("UDSLongToken", "written-elsewhere");
             Assert.True(changed.Wait(5000));
@@ -195,6 +197,7 @@ namespace Backend.Tests.CymeDexPart
             var padded = new byte[32];
             Encoding.Unicode.GetBytes("Employee-1").CopyTo(padded, 0);
             SecurityManager.WritePassToRegistry(padded);
+            lock (RegistryAccessor.Sync)
             using (var key = Registry.CurrentUser.OpenSubKey(RegistryAccessor.RootRegistryKey))
                 Assert.NotEqual(padded, (byte[])key.GetValue("Chloride"));
             Assert.Equal(padded, SecurityManager.ReadPassFromRegistry());
