@@ -156,9 +156,7 @@ namespace Backend.Tests.CymeDexPart
             };
             watcher.Start();
 
-            lock (RegistryAccessor.Sync)
-            using (var key = Registry.CurrentUser.CreateSubKey(RegistryAccessor.RootRegistryKey))
-                key.SetValue("UDSLongToken", "written-elsewhere");
+            RegistryAccessor.WriteToRegistry("UDSLongToken", "written-elsewhere");
             Assert.True(changed.Wait(5000));
             for (var i = 0; i < 50 && auth.AuthorizationToken != "written-elsewhere"; i++)
                 Thread.Sleep(100);
