@@ -81,8 +81,8 @@ namespace MelvaBex.Bcl.Core.Common
             Type currentType = type;
             var members = new List<MemberInfo>();
 
-            var queryParams = propertyName.Split('.');
-            foreach (string name in queryParams)
+            var propertyNames = propertyName.Split('.');
+            foreach (string name in propertyNames)
             {
                 // Allow underneath properties to be public.
                 MemberInfo member = FindPropertyPublic(currentType, name, ignoreCase);

@@ -92,8 +92,8 @@ namespace MelvaBex.Bcl.Core.Diagnostics
                     }
                 }
 
-                ILog log2 = LogManager.GetLogger("SessionVerboseLogging");
-                log2.Info(logRecord);
+                ILog sessionVerboseLog = LogManager.GetLogger("SessionVerboseLogging");
+                sessionVerboseLog.Info(logRecord);
             }
             catch (Exception ex)
             {

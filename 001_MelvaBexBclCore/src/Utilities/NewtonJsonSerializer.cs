@@ -31,7 +31,7 @@ namespace MelvaBex.Bcl.Core.Utilities
         {
             Guard.ArgumentNotNull(response, "response");
             var result = default(TResponse);
-            var serializer = new JsonSerializerSettings
+            var settings = new JsonSerializerSettings
             {
                 NullValueHandling = NullValueHandling.Ignore,
                 MissingMemberHandling = MissingMemberHandling.Ignore,
@@ -46,7 +46,7 @@ namespace MelvaBex.Bcl.Core.Utilities
             {
                 var content = reader.ReadToEnd();
 
-                result = JsonConvert.DeserializeObject<TResponse>(content, serializer);
+                result = JsonConvert.DeserializeObject<TResponse>(content, settings);
             }
             finally
             {
