@@ -10,8 +10,7 @@ namespace MelvaBex.Bcl.Core.Configuration {
     {
         public static IDictionary<string, string> Load(string productFile, string sectionName)
         {
-            XmlDocument doc = null;
-            doc = new XmlDocument();
+            XmlDocument doc = new XmlDocument();
             // Setting XmlResolver to null stops external entities and DTDs from being fetched
             // during loading.
             using (XmlReader reader = new XmlTextReader(productFile) { XmlResolver = null })
@@ -23,8 +22,7 @@ namespace MelvaBex.Bcl.Core.Configuration {
 
         public static IDictionary<string, string> Load(Stream configuration, string sectionName)
         {
-            XmlDocument doc = null;
-            doc = new XmlDocument();
+            XmlDocument doc = new XmlDocument();
             using (XmlReader reader = new XmlTextReader(configuration) { XmlResolver = null })
             {
                 doc.Load(reader);

@@ -22,9 +22,7 @@ namespace MelvaBex.Bcl.Core.Configuration
             IPAddress[] addresses = Dns.GetHostAddresses(string.Empty);
 
             // Null when the machine has no IPv4 address.
-            IPAddress ipv4Address = addresses.FirstOrDefault(x => x.AddressFamily == AddressFamily.InterNetwork);
-
-            return ipv4Address;
+            return addresses.FirstOrDefault(x => x.AddressFamily == AddressFamily.InterNetwork);
         }
 
         /// <summary>

@@ -15,18 +15,14 @@ namespace MelvaBex.Bcl.Core.Extensions
 
             if (constantExpression != null)
             {
-                var value = constantExpression.Value.ToString();
-
-                return value;
+                return constantExpression.Value.ToString();
             }
 
             var memberExpression = expression.Body as MemberExpression;
 
             if (memberExpression != null)
             {
-                var name = memberExpression.Member.Name;
-
-                return name;
+                return memberExpression.Member.Name;
             }
 
             throw new System.ArgumentException("Parameter must be a constant or member expression.", "expression");

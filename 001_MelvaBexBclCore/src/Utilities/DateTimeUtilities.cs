@@ -61,8 +61,7 @@ namespace MelvaBex.Bcl.Core.Utilities
             }
 
             // All of our formats will be able to support this format!
-            string formattedText = dateTime.ToString(_dateTimeFormats[0], CultureInfo.InvariantCulture);
-            return formattedText;
+            return dateTime.ToString(_dateTimeFormats[0], CultureInfo.InvariantCulture);
         }
 
         /// <summary>
@@ -70,8 +69,7 @@ namespace MelvaBex.Bcl.Core.Utilities
         /// </summary>
         public static string FormatAsDate(DateTime dateTime)
         {
-            string formattedText = dateTime.ToString(_dateFormat, CultureInfo.InvariantCulture);
-            return formattedText;
+            return dateTime.ToString(_dateFormat, CultureInfo.InvariantCulture);
         }
 
         /// <summary>

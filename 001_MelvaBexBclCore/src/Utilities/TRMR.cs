@@ -17,8 +17,7 @@ namespace MelvaBex.Bcl.Core.Utilities
             // Called from NewtonJsonSerializer.Serialize with T = NewtonJsonSerializer, this gives
             // "MelvaBex.Bcl.Core.Utilities.NewtonJsonSerializer.Serialize". An explicit argument
             // replaces the compiler-supplied caller name.
-            string transactionName = string.Format(CultureInfo.InvariantCulture, "{0}.{1}", typeof(T).FullName, callerMemberName);
-            return transactionName;
+            return string.Format(CultureInfo.InvariantCulture, "{0}.{1}", typeof(T).FullName, callerMemberName);
         }
     }
 }
