@@ -16,7 +16,7 @@ namespace MelvaBex.OnvioClientInterface.Domain.Components
             ISecuritySessionBindingV1Repository securitySessionBindingV1Repository,
             ICoreClientV3Repository coreClientV3Repository,
             ICoreContactRepository coreContactRepository,
-            ICoreContactRelationshipV3Repository coreContactRelationshipV1Repository,
+            ICoreContactRelationshipV3Repository coreContactRelationshipV3Repository,
             IProfilesRegistrationV1Repository profilesRegistrationV1Repository,
             ICoreResourceCheckRepository coreResourceCheckRepository,
             ICoreNationalIdentityRepository coreNationalIdentityRepository,
@@ -36,10 +36,8 @@ namespace MelvaBex.OnvioClientInterface.Domain.Components
 			if (coreContactRepository == null)
 				throw new ArgumentNullException("coreContactRepository");
 
-            // The parameter name says V1, while the property it fills is the V3 relationship
-            // repository.
-            if(coreContactRelationshipV1Repository == null)
-                throw new ArgumentNullException("coreContactRelationshipV1Repository");
+            if(coreContactRelationshipV3Repository == null)
+                throw new ArgumentNullException("coreContactRelationshipV3Repository");
 
             if (profilesRegistrationV1Repository == null)
                 throw new ArgumentNullException("profilesRegistrationV1Repository");
@@ -68,7 +66,7 @@ namespace MelvaBex.OnvioClientInterface.Domain.Components
             SecuritySessionBindingV1Repository = securitySessionBindingV1Repository;
             CoreClientV3Repository = coreClientV3Repository;
             CoreContactRepository = coreContactRepository;
-            CoreContactRelationshipV3Repository = coreContactRelationshipV1Repository;
+            CoreContactRelationshipV3Repository = coreContactRelationshipV3Repository;
             ProfilesRegistrationV1Repository = profilesRegistrationV1Repository;
             CoreResourceCheckRepository = coreResourceCheckRepository;
             CoreNationalIdentityRepository = coreNationalIdentityRepository;

@@ -23,7 +23,7 @@ namespace MelvaBex.OnvioClientInterface.Domain.Facades
 		public OnvioDms(
 			ICreateIndividualClientV1 createIndividualClientV1,
 			ICreateOrganizationClientV1 createOrganizationClientV1,
-            IUploadDocumentV2 uploadDocumentV1,
+            IUploadDocumentV2 uploadDocumentV2,
 			ITryCredentialsV1 tryCredentialsV1)
 		{
 			if(createIndividualClientV1 == null)
@@ -32,15 +32,15 @@ namespace MelvaBex.OnvioClientInterface.Domain.Facades
             if (createOrganizationClientV1 == null)
                 throw new ArgumentNullException("createOrganizationClientV1");
 
-            if (uploadDocumentV1 == null)
-                throw new ArgumentNullException("uploadDocumentV1");
+            if (uploadDocumentV2 == null)
+                throw new ArgumentNullException("uploadDocumentV2");
 
             if (tryCredentialsV1 == null)
                 throw new ArgumentNullException("tryCredentialsV1");
 
             CreateIndividualClientV1 = createIndividualClientV1;
             CreateOrganizationClientV1 = createOrganizationClientV1;
-            UploadDocumentV1 = uploadDocumentV1;
+            UploadDocumentV2 = uploadDocumentV2;
             TryCredentialsV1 = tryCredentialsV1;
         }
 		#endregion
@@ -48,7 +48,7 @@ namespace MelvaBex.OnvioClientInterface.Domain.Facades
 		#region Instance Properties
         private ICreateIndividualClientV1 CreateIndividualClientV1 { get; set; }
         private ICreateOrganizationClientV1 CreateOrganizationClientV1 { get; set; }
-        private IUploadDocumentV2 UploadDocumentV1 { get; set; }
+        private IUploadDocumentV2 UploadDocumentV2 { get; set; }
         private ITryCredentialsV1 TryCredentialsV1 { get; set; }
 		#endregion
 
@@ -102,7 +102,7 @@ namespace MelvaBex.OnvioClientInterface.Domain.Facades
 
         public void UploadDocument(UploadDocumentModelV1 inputData)
         {
-            UploadDocumentV1.Execute(inputData, new UploadDocumentModelStateV1());
+            UploadDocumentV2.Execute(inputData, new UploadDocumentModelStateV1());
         }
 
         public void TryCredentials()
