@@ -265,7 +265,7 @@ namespace MelvaBex.OnvioClientInterface.Domain.Workflows.CreateOrganizationClien
 
             // Only non-null details count toward throwing. The exception still receives the whole
             // list.
-            if (validationExceptionDetails.Count(vg => vg != null) > 0)
+            if (validationExceptionDetails.Count(detail => detail != null) > 0)
                 throw new ValidationException(validationExceptionDetails);
 
         }

@@ -33,14 +33,14 @@ namespace MelvaBex.OnvioClientInterface.Domain.Workflows.UploadDocument
 
             // If the side exists but no relationship uses it, the main contact set by
             // GetMainContactV1 stays the permission holder.
-            var relatedContacts =
+            var contactRelationship =
                 WorkflowEnvironment.CoreContactRelationshipV3Repository.GetAll(state.CompanyId, state.MainContact.Id)
                     .Items
                     .Where(x => x.RelationshipSide.Id == relationshipSide.Id)
                     .FirstOrDefault();
 
-            if (relatedContacts != null)
-                state.PermissionContactId = relatedContacts.Contact.Id;
+            if (contactRelationship != null)
+                state.PermissionContactId = contactRelationship.Contact.Id;
         }
     }
 }

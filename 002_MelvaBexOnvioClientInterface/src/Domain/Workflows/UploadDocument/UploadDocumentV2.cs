@@ -91,7 +91,7 @@ namespace MelvaBex.OnvioClientInterface.Domain.Workflows.UploadDocument
             CreateProjectPermissions = createProjectPermissions;
             CreateProject = createProject;
             DeleteDocument = deleteDocument;
-            GetRelatedContacts = getRelatedContact;
+            GetRelatedContact = getRelatedContact;
             Initialize = initialize;
             SearchClient = searchClient;
             SearchDocument = searchDocument;
@@ -104,7 +104,7 @@ namespace MelvaBex.OnvioClientInterface.Domain.Workflows.UploadDocument
         public ICreateProjectPermissionsV1 CreateProjectPermissions { get; set; }
         public ICreateProjectV1 CreateProject { get; set; }
         public IDeleteDocumentV0 DeleteDocument { get; set; }
-        public IGetRelatedContactV2 GetRelatedContacts { get; set; }
+        public IGetRelatedContactV2 GetRelatedContact { get; set; }
         public IInitializeV1 Initialize { get; set; }
         public ISearchClientV1 SearchClient { get; set; }
         public ISearchDocumentV1 SearchDocument { get; set; }
@@ -131,7 +131,7 @@ namespace MelvaBex.OnvioClientInterface.Domain.Workflows.UploadDocument
             // main contact, so this only overrides it.
             if (state.MainContact.Dto.EntityType.Id != WorkflowEnvironment.SettingsProvider.IndividualContactEntityType)
             {
-                GetRelatedContacts.Execute(inputData, state);
+                GetRelatedContact.Execute(inputData, state);
                 // A non-individual client with no preferred contact fails the whole upload before
                 // any folder is created.
                 if (state.PermissionContactId == null)
