@@ -74,7 +74,7 @@ namespace MelvaBex.OnvioClientInterface.Repositories
 
             // One page of up to 1000 items is requested, starting at index 1. Matches beyond that
             // page are never fetched.
-            var postRequest = new PostRequestDto()
+            return new PostRequestDto()
             {
                 FilterSearchSortRequest = new FilterSearchSortRequest()
                 {
@@ -87,8 +87,6 @@ namespace MelvaBex.OnvioClientInterface.Repositories
                     StartIndex = 1
                 }
             };
-
-            return postRequest;
         }
 
         /// <summary>

@@ -77,7 +77,7 @@ namespace MelvaBex.OnvioClientInterface.Repositories
 
             // Paging starts at 1 for both page and start index, and one page of up to 1000 items
             // is asked for. Get only uses the first item.
-            var postRequest = new PostRequestDto()
+            return new PostRequestDto()
             {
                 FilterSearchSortRequest = new FilterSearchSortRequest()
                 {
@@ -90,7 +90,6 @@ namespace MelvaBex.OnvioClientInterface.Repositories
                     StartIndex = 1
                 }
             };
-            return postRequest;
         }
 
         /// <summary>
