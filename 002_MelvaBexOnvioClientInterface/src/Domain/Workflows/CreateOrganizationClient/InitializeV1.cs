@@ -1,5 +1,7 @@
 using System.Net.Http;
+using MelvaBex.CoreServices.Web.Models;
 using MelvaBex.OnvioClientInterface.Domain.Components;
+using MelvaBex.OnvioClientInterface.Domain.Models;
 using MelvaBex.OnvioClientInterface.Domain.Models.CreateOrganizationClient;
 using MelvaBex.OnvioClientInterface.Domain.Workflows.CreateOrganizationClient.Interfaces;
 
@@ -19,10 +21,10 @@ namespace MelvaBex.OnvioClientInterface.Domain.Workflows.CreateOrganizationClien
 
         public override void Execute(CreateOrganizationClientModelV2 inputData, CreateOrganizationClientModelStateV2 state)
 		{
-            state.MainContact = new Models.OperationData<MelvaBex.CoreServices.Web.Models.ContactV7Dto>();
-            state.Client = new Models.OperationData<MelvaBex.CoreServices.Web.Models.ClientV3Dto>();
-            state.ContactRelationship = new Models.OperationData<MelvaBex.CoreServices.Web.Models.ContactRelationshipExpansionV4Dto>();
-            state.RelatedContact = new Models.OperationData<MelvaBex.CoreServices.Web.Models.ContactV7Dto>();
+            state.MainContact = new OperationData<ContactV7Dto>();
+            state.Client = new OperationData<ClientV3Dto>();
+            state.ContactRelationship = new OperationData<ContactRelationshipExpansionV4Dto>();
+            state.RelatedContact = new OperationData<ContactV7Dto>();
 
             // Post is the default; the recovery lookups switch individual records to Put only when
             // they find one.

@@ -1,3 +1,4 @@
+using MelvaBex.CoreServices.Web.Models;
 using MelvaBex.OnvioClientInterface.Domain.Components;
 using MelvaBex.OnvioClientInterface.Domain.Models;
 using MelvaBex.OnvioClientInterface.Domain.Models.UploadDocument;
@@ -20,8 +21,8 @@ namespace MelvaBex.OnvioClientInterface.Domain.Workflows.UploadDocument
             state.ProjectId = null;
             // Later steps assign into these holders' Dto and Id, so they must exist before
             // SearchClient and GetMainContact run.
-            state.Client = new OperationData<CoreServices.Web.Models.ClientV3Dto>();
-            state.MainContact = new OperationData<CoreServices.Web.Models.ContactV7Dto>();
+            state.Client = new OperationData<ClientV3Dto>();
+            state.MainContact = new OperationData<ContactV7Dto>();
             state.PermissionContactId = null;
             state.DocumentExists = null;
 

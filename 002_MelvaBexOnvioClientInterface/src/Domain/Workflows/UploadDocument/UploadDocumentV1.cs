@@ -1,4 +1,5 @@
 using System;
+using MelvaBex.OnvioClientInterface.Domain.Components;
 using MelvaBex.OnvioClientInterface.Domain.Models.UploadDocument;
 using MelvaBex.OnvioClientInterface.Domain.Workflows.UploadDocument.Interfaces;
 using MelvaBex.OnvioClientInterface.Exceptions;
@@ -14,7 +15,7 @@ namespace MelvaBex.OnvioClientInterface.Domain.Workflows.UploadDocument
         IUploadDocumentV1
     {
         public UploadDocumentV1(
-            Components.WorkflowEnvironment workflowEnvironment,
+            WorkflowEnvironment workflowEnvironment,
             ICreateProjectPermissionsV1 createProjectPermissions,
             ICreateProjectV1 createProject,
             IDeleteDocumentV0 deleteDocument,

@@ -1,4 +1,5 @@
 using System;
+using MelvaBex.OnvioClientInterface.Domain.Components;
 using System.Collections.Generic;
 using MelvaBex.OnvioClientInterface.Domain.Models.UploadDocument;
 using MelvaBex.OnvioClientInterface.Domain.Workflows.UploadDocument.Interfaces;
@@ -20,7 +21,7 @@ namespace MelvaBex.OnvioClientInterface.Domain.Workflows.UploadDocument
         /// construction, not partway through an upload.
         /// </summary>
         public UploadDocumentV2(
-            Components.WorkflowEnvironment workflowEnvironment,
+            WorkflowEnvironment workflowEnvironment,
             ICreateProjectPermissionsV1 createProjectPermissions,
             ICreateProjectV1 createProject,
             IDeleteDocumentV0 deleteDocument,
