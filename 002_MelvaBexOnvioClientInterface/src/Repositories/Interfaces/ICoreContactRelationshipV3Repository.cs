@@ -12,12 +12,12 @@ namespace MelvaBex.OnvioClientInterface.Repositories.Interfaces {
         /// Fetches the relationship types available to a contact.
         /// </summary>
         PagedItemsDto<ContactRelationshipSideV1Dto> SearchContactRelationshipSide(string companyId, string contactId);
-        ContactRelationshipExpansionV4Dto Post(string @companyId, string contactId, ContactRelationshipExpansionV4Dto contactRelationshipV4Dto);
+        ContactRelationshipExpansionV4Dto Post(string companyId, string contactId, ContactRelationshipExpansionV4Dto contactRelationshipV4Dto);
         ContactRelationshipExpansionV4Dto Put(string companyId, string contactId, string contactRelationshipId, ContactRelationshipExpansionV4Dto contactRelationshipV4Dto);
         /// <summary>
         /// Single entry point taking the HTTP method; contactRelationshipId is used by the Put
         /// path, which identifies an existing relationship.
         /// </summary>
-        ContactRelationshipExpansionV4Dto Send(HttpMethod httpMethod, string @companyId, string contactId, string contactRelationshipId, ContactRelationshipExpansionV4Dto contactRelationshipV4Dto);
+        ContactRelationshipExpansionV4Dto Send(HttpMethod httpMethod, string companyId, string contactId, string contactRelationshipId, ContactRelationshipExpansionV4Dto contactRelationshipV4Dto);
     }
 }

@@ -22,7 +22,7 @@ namespace MelvaBex.OnvioClientInterface.Domain.Workflows.CreateOrganizationClien
         {
             // The preferred-contact side must exist in the company configuration; without it the
             // workflow stops with EntityNotFoundException.
-            var                                relationshipSide = this.WorkflowEnvironment.CoreContactRelationshipV3Repository.SearchContactRelationshipSide(state.CompanyId, state.MainContact.Id).Items.Where(p => p.SystemId.Contains("PREFERREDCONTACT")).FirstOrDefault();    
+            var relationshipSide = this.WorkflowEnvironment.CoreContactRelationshipV3Repository.SearchContactRelationshipSide(state.CompanyId, state.MainContact.Id).Items.Where(p => p.SystemId.Contains("PREFERREDCONTACT")).FirstOrDefault();
             if (relationshipSide == null)
             {
                 throw new EntityNotFoundException("ContactRelationshipSideV1Dto");
@@ -30,7 +30,7 @@ namespace MelvaBex.OnvioClientInterface.Domain.Workflows.CreateOrganizationClien
 
             // Only the first relationship on that side is used; with none found, the Operation
             // stays Post.
-            state.ContactRelationship.Dto = this.WorkflowEnvironment.CoreContactRelationshipV3Repository.GetAll(state.CompanyId, state.MainContact.Id).Items.Where(x => x.RelationshipSide.Id == relationshipSide .Id).FirstOrDefault();
+            state.ContactRelationship.Dto = this.WorkflowEnvironment.CoreContactRelationshipV3Repository.GetAll(state.CompanyId, state.MainContact.Id).Items.Where(x => x.RelationshipSide.Id == relationshipSide.Id).FirstOrDefault();
             if (state.ContactRelationship.Dto != null)
             {
                 state.ContactRelationship.Operation = HttpMethod.Put;

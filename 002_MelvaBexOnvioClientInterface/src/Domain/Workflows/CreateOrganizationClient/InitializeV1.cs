@@ -29,7 +29,7 @@ namespace MelvaBex.OnvioClientInterface.Domain.Workflows.CreateOrganizationClien
             // Post is the default; the recovery lookups switch individual records to Put only when
             // they find one.
             state.MainContact.Operation = HttpMethod.Post;
-            state.Client      .Operation = HttpMethod.Post;
+            state.Client.Operation = HttpMethod.Post;
             state.ContactRelationship.Operation = HttpMethod.Post;
             state.RelatedContact.Operation = HttpMethod.Post;
 
