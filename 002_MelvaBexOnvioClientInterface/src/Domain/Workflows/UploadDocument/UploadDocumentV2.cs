@@ -1,4 +1,5 @@
 using System;
+using MelvaBex.OnvioClientInterface.Domain.Components;
 using System.Collections.Generic;
 using MelvaBex.OnvioClientInterface.Domain.Models.UploadDocument;
 using MelvaBex.OnvioClientInterface.Domain.Workflows.UploadDocument.Interfaces;
@@ -20,7 +21,7 @@ namespace MelvaBex.OnvioClientInterface.Domain.Workflows.UploadDocument
         /// construction, not partway through an upload.
         /// </summary>
         public UploadDocumentV2(
-            Components.WorkflowEnvironment workflowEnvironment,
+            WorkflowEnvironment workflowEnvironment,
             ICreateProjectPermissionsV1 createProjectPermissions,
             ICreateProjectV1 createProject,
             IDeleteDocumentV0 deleteDocument,
@@ -91,7 +92,7 @@ namespace MelvaBex.OnvioClientInterface.Domain.Workflows.UploadDocument
             CreateProjectPermissions = createProjectPermissions;
             CreateProject = createProject;
             DeleteDocument = deleteDocument;
-            GetRelatedContacts = getRelatedContact;
+            GetRelatedContact = getRelatedContact;
             Initialize = initialize;
             SearchClient = searchClient;
             SearchDocument = searchDocument;
@@ -104,7 +105,7 @@ namespace MelvaBex.OnvioClientInterface.Domain.Workflows.UploadDocument
         public ICreateProjectPermissionsV1 CreateProjectPermissions { get; set; }
         public ICreateProjectV1 CreateProject { get; set; }
         public IDeleteDocumentV0 DeleteDocument { get; set; }
-        public IGetRelatedContactV2 GetRelatedContacts { get; set; }
+        public IGetRelatedContactV2 GetRelatedContact { get; set; }
         public IInitializeV1 Initialize { get; set; }
         public ISearchClientV1 SearchClient { get; set; }
         public ISearchDocumentV1 SearchDocument { get; set; }
@@ -131,7 +132,7 @@ namespace MelvaBex.OnvioClientInterface.Domain.Workflows.UploadDocument
             // main contact, so this only overrides it.
             if (state.MainContact.Dto.EntityType.Id != WorkflowEnvironment.SettingsProvider.IndividualContactEntityType)
             {
-                GetRelatedContacts.Execute(inputData, state);
+                GetRelatedContact.Execute(inputData, state);
                 // A non-individual client with no preferred contact fails the whole upload before
                 // any folder is created.
                 if (state.PermissionContactId == null)
