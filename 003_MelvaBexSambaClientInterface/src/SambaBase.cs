@@ -82,8 +82,8 @@ namespace MelvaBex.SambaClientInterface
             // Reads the configuration file that belongs to this assembly. If that file has no
             // appSettings entries, the host application's Language setting is used instead; if it
             // has entries but no Language, no language is set.
-            var connectionString = ConfigurationManager.OpenExeConfiguration(System.Reflection.Assembly.GetExecutingAssembly().Location);
-            var section = (System.Configuration.AppSettingsSection)(connectionString.GetSection("appSettings"));
+            var configuration = ConfigurationManager.OpenExeConfiguration(System.Reflection.Assembly.GetExecutingAssembly().Location);
+            var section = (System.Configuration.AppSettingsSection)(configuration.GetSection("appSettings"));
 
             #region set custom language
             var language = section.Settings.Count == 0 ? ConfigurationManager.AppSettings["Language"] : section.Settings["Language"]?.Value;

@@ -339,7 +339,7 @@ namespace MelvaBex.SambaClientInterface
                         }
                     }
                     
-                    string employee = string.Empty;
+                    string employeeIds = string.Empty;
                     processData.ToList().ForEach(r =>
                     {
                         r.Employees.ToList().ForEach(e =>
@@ -349,7 +349,7 @@ namespace MelvaBex.SambaClientInterface
                     });
                     // response.Employees builds up across groups, so xEmployee ends up listing the
                     // ids of every employee processed so far, not just the current group.
-                    employee += string.Join(",", response.Employees.ToList().Select(e => e.Employee.EmployeeId));
+                    employeeIds += string.Join(",", response.Employees.ToList().Select(e => e.Employee.EmployeeId));
                     response.Fails += processData.Sum(r => r.Fails);
                     response.Success += processData.Sum(r => r.Success);
 
@@ -362,7 +362,7 @@ namespace MelvaBex.SambaClientInterface
 
                     // xSuccess becomes true as soon as any employee in any group has succeeded.
                     xSuccess = response.Success > 0;
-                    xEmployee = employee;
+                    xEmployee = employeeIds;
                 }
             }
 

@@ -77,10 +77,10 @@ namespace MelvaBex.SambaClientInterface.PKCS
             // Builds the path with a backslash separator and always adds ".pfx"; FileMode.Create
             // overwrites any existing file.
             var file = path + "\\" + fileName + ".pfx";
-            var ms = new FileStream(path + "\\" + fileName + ".pfx", FileMode.Create, FileAccess.Write);
+            var fileStream = new FileStream(path + "\\" + fileName + ".pfx", FileMode.Create, FileAccess.Write);
             // If Write throws, Close is skipped and the file handle stays open.
-            ms.Write(pkcs12, 0, pkcs12.Length);
-            ms.Close();
+            fileStream.Write(pkcs12, 0, pkcs12.Length);
+            fileStream.Close();
             return file;
         }
 
@@ -93,9 +93,9 @@ namespace MelvaBex.SambaClientInterface.PKCS
         {
             var file = pathAndName;
             // The given path is used exactly as passed, with no extension added.
-            var ms = new FileStream(pathAndName, FileMode.Create, FileAccess.Write);
-            ms.Write(pkcs12, 0, pkcs12.Length);
-            ms.Close();
+            var fileStream = new FileStream(pathAndName, FileMode.Create, FileAccess.Write);
+            fileStream.Write(pkcs12, 0, pkcs12.Length);
+            fileStream.Close();
             return file;
         }
 

@@ -36,10 +36,10 @@ namespace MelvaBex.SambaClientInterface.Shared
         internal Uri GetUri(Enum route, Enum url, Dtos.SessionBindings sessionBindings, IDictionary<string, string> filters, params KeyValuePair<Enum, string>[] additionalUrlParameters)
         {
             // Throws if the route's Text key is missing from RoutingTable.
-            var customerServiceURL = (string)sessionBindings.RoutingTable[Shared.Utilities.GetAttribute<TextAttribute>(route).Text];
+            var serviceBaseUrl = (string)sessionBindings.RoutingTable[Shared.Utilities.GetAttribute<TextAttribute>(route).Text];
             // The URL enum member must carry a ServiceUriAttribute, otherwise First() throws.
             var addressAttribute = (ServiceUriAttribute)url.GetType().GetMember(url.ToString()).FirstOrDefault().GetCustomAttributes(typeof(ServiceUriAttribute), false).First();
-            var uri = customerServiceURL + addressAttribute.Uri;
+            var uri = serviceBaseUrl + addressAttribute.Uri;
 
             if (additionalUrlParameters != null)
             {
@@ -67,23 +67,23 @@ namespace MelvaBex.SambaClientInterface.Shared
         {
             var sb = new StringBuilder(value);
 
-            var first = true;
+            var needsSeparator = true;
             if (!value.Contains("?"))
             {
                 sb.Append("?");
-                first = false;
+                needsSeparator = false;
             }
 
             foreach (var queryParameter in queryParameters)
             {
-                if (first == true)
+                if (needsSeparator)
                 {
                     sb.Append("&");
                 }
                 sb.Append(queryParameter.Key);
                 sb.Append("=");
                 sb.Append(HttpUtility.UrlEncode(queryParameter.Value));
-                first = true;
+                needsSeparator = true;
             }
 
             return sb.ToString();
