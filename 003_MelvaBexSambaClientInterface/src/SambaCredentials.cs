@@ -15,11 +15,11 @@ namespace MelvaBex.SambaClientInterface
         public static SambaCredentials Instance { get { return instance; } }
         public string UserEmail { get; set; }
         public string UserPass { get; set; }
-        public Dictionary<string, SambaTokenStorage> UserToken { get { return ots; } }
+        public Dictionary<string, SambaTokenStorage> UserToken { get { return userTokens; } }
         /// <summary>
         /// Static as well as per-instance, so token entries persist for the life of the process.
         /// </summary>
-        private static Dictionary<string, SambaTokenStorage> ots = new Dictionary<string, SambaTokenStorage>();
+        private static Dictionary<string, SambaTokenStorage> userTokens = new Dictionary<string, SambaTokenStorage>();
         public bool AreCredentialsSet { get; set; }
     }
 }

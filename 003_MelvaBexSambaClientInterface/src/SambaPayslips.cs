@@ -287,10 +287,10 @@ namespace MelvaBex.SambaClientInterface
                     List<UploadEmployeeDocumentResponseV2Dto> processData = new List<UploadEmployeeDocumentResponseV2Dto>();
                     List<Task<UploadEmployeeDocumentResponseV2Dto>> employeeTaskList = new List<Task<UploadEmployeeDocumentResponseV2Dto>>();
 
-                    List<EmployeePayslipV1Dto> employeeList = employeesList.Skip(i * employeeGroupSize).Take(employeeGroupSize).ToList();
+                    List<EmployeePayslipV1Dto> employeeGroup = employeesList.Skip(i * employeeGroupSize).Take(employeeGroupSize).ToList();
                     
-                    Dictionary<int, EmployeePayslipV1Dto> data = new Dictionary<int, EmployeePayslipV1Dto>();
-                    employeeList.ForEach(e => 
+                    Dictionary<int, EmployeePayslipV1Dto> employeeByTaskId = new Dictionary<int, EmployeePayslipV1Dto>();
+                    employeeGroup.ForEach(e => 
                     {
                         // Every employee in one call is stamped with the same process date, taken
                         // once before the first group.
@@ -299,7 +299,7 @@ namespace MelvaBex.SambaClientInterface
                         employeeTaskList.Add(UploadDocumentsV3Task(e, createZip, isSignatureEnabled, isPatagonia, signCompany));
                         // Each task is keyed by its Id, so a failed task can be traced back to its
                         // employee and the upload retried with a freshly built zip.
-                        data.Add(employeeTaskList[employeeTaskList.Count - 1].Id, e);
+                        employeeByTaskId.Add(employeeTaskList[employeeTaskList.Count - 1].Id, e);
                         createZip.Dispose();
                     });
                     foreach (Task<UploadEmployeeDocumentResponseV2Dto> employeeTask in employeeTaskList)
@@ -318,7 +318,7 @@ namespace MelvaBex.SambaClientInterface
                                 try
                                 {
                                     Thread.Sleep(5000);
-                                    processData.Add(UploadDocumentsV3Task(data[employeeTask.Id], GenerateNewZip(xZIPFilePath, data[employeeTask.Id].PayrollFileName), isSignatureEnabled, isPatagonia, signCompany).Result);
+                                    processData.Add(UploadDocumentsV3Task(employeeByTaskId[employeeTask.Id], GenerateNewZip(xZIPFilePath, employeeByTaskId[employeeTask.Id].PayrollFileName), isSignatureEnabled, isPatagonia, signCompany).Result);
                                     r = 6;
                                 }
                                 catch (Exception ex)
@@ -328,7 +328,7 @@ namespace MelvaBex.SambaClientInterface
                                         {
                                             Employees = new List<EmployeeUploadProcessV1Dto> { new EmployeeUploadProcessV1Dto
                                             {
-                                                Employee = data[employeeTask.Id],
+                                                Employee = employeeByTaskId[employeeTask.Id],
                                                 Processes = new List<ProcessInformationV1Dto> { new ProcessInformationV1Dto { ProcessName = Resources.Resources.UploadDocument, Status = Resources.Resources.StatusFail, ErrorMessage = ex.GetBaseException().Message } }
                                             } },
                                             Fails = 1
@@ -353,7 +353,7 @@ namespace MelvaBex.SambaClientInterface
                     response.Fails += processData.Sum(r => r.Fails);
                     response.Success += processData.Sum(r => r.Success);
 
-                    percent += employeeList.Count;
+                    percent += employeeGroup.Count;
                     // percent counts the employees of the groups sent so far. The right-hand
                     // side is integer arithmetic, so the fraction is dropped before it is stored
                     // in the float. With 14 employees, the groups report 6*100/14=42,
