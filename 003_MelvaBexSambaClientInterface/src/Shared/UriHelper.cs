@@ -36,7 +36,7 @@ namespace MelvaBex.SambaClientInterface.Shared
         internal Uri GetUri(Enum route, Enum url, Dtos.SessionBindings sessionBindings, IDictionary<string, string> filters, params KeyValuePair<Enum, string>[] additionalUrlParameters)
         {
             // Throws if the route's Text key is missing from RoutingTable.
-            var serviceBaseUrl = (string)sessionBindings.RoutingTable[Shared.Utilities.GetAttribute<TextAttribute>(route).Text];
+            var serviceBaseUrl = sessionBindings.RoutingTable[Shared.Utilities.GetAttribute<TextAttribute>(route).Text];
             // The URL enum member must carry a ServiceUriAttribute, otherwise First() throws.
             var addressAttribute = (ServiceUriAttribute)url.GetType().GetMember(url.ToString()).FirstOrDefault().GetCustomAttributes(typeof(ServiceUriAttribute), false).First();
             var uri = serviceBaseUrl + addressAttribute.Uri;
