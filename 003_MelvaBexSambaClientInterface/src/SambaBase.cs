@@ -404,8 +404,7 @@ namespace MelvaBex.SambaClientInterface
                     var response = await httpClient.GetAsync(apiUrl);
                     response.EnsureSuccessStatusCode();
 
-                    string responseContent = await response.Content.ReadAsStringAsync();
-                    return responseContent;
+                    return await response.Content.ReadAsStringAsync();
                 }
                 catch (HttpRequestException e)
                 {

@@ -28,9 +28,7 @@ namespace MelvaBex.SambaClientInterface
         {
             MemberInfo memberInfo = typeof(SambaESalesUrl).GetMember(xService.ToString()).FirstOrDefault();
 
-            var _api = ((ServiceUriAttribute)memberInfo.GetCustomAttributes(typeof(ServiceUriAttribute), false)[0]);
-
-            return _api.Uri;
+            return ((ServiceUriAttribute)memberInfo.GetCustomAttributes(typeof(ServiceUriAttribute), false)[0]).Uri;
         }
 
         /// <summary>

@@ -40,11 +40,10 @@ namespace MelvaBex.SambaClientInterface
             {
                 // Each get builds a new dictionary, so the result always follows the current
                 // Country value.
-                var result = new Dictionary<string, string>() {
+                return new Dictionary<string, string>() {
                     { "US","es-AR,es;q=0.8,en-US;q=0.5,en;q=0.3" },
                     { "AR","es-AR,es;q=0.8,en-US;q=0.5,en;q=0.3"}
                 }[Country];
-                return result;
             }
         }
 
@@ -52,11 +51,10 @@ namespace MelvaBex.SambaClientInterface
         {
             get
             {
-                var result = new Dictionary<string, string>() {
+                return new Dictionary<string, string>() {
                     { "US","en-US" },
                     { "AR","es-AR"}
                 }[Country];
-                return result;
             }
         }
 
@@ -64,11 +62,10 @@ namespace MelvaBex.SambaClientInterface
         {
             get
             {
-                var result = new Dictionary<string, string>() {
+                return new Dictionary<string, string>() {
                     { "US","Payslips" },
                     { "AR","Payslips"}
                 }[Country];
-                return result;
             }
         }
 
@@ -76,11 +73,10 @@ namespace MelvaBex.SambaClientInterface
         {
             get
             {
-                var result = new Dictionary<string, string>() {
+                return new Dictionary<string, string>() {
                     { "US","US" },
                     { "AR","AR"}
                 }[Country];
-                return result;
             }
         }
 
@@ -88,11 +84,10 @@ namespace MelvaBex.SambaClientInterface
         {
             get
             {
-                var result = new Dictionary<string, string>() {
+                return new Dictionary<string, string>() {
                     { "US","United States" },
                     { "AR","Argentina"}
                 }[Country];
-                return result;
             }
         }
 
@@ -100,11 +95,10 @@ namespace MelvaBex.SambaClientInterface
         {
             get
             {
-                var result = new Dictionary<string, string>() {
+                return new Dictionary<string, string>() {
                     { "US","FULLNAME" },
                     { "AR","FULLNAME"}
                 }[Country];
-                return result;
             }
         }
 
@@ -116,13 +110,10 @@ namespace MelvaBex.SambaClientInterface
         {
             get
             {
-                {
-                    var result = new Dictionary<string, string>() {
-                        { "US","USORGANIZATION" },
-                        { "AR","ARCORPORATION"}
-                    }[Country];
-                    return result;
-                }
+                return new Dictionary<string, string>() {
+                    { "US","USORGANIZATION" },
+                    { "AR","ARCORPORATION"}
+                }[Country];
             }
         }
 
@@ -130,11 +121,10 @@ namespace MelvaBex.SambaClientInterface
         {
             get
             {
-                var result = new Dictionary<string, string>() {
+                return new Dictionary<string, string>() {
                     { "US","FULLNAME" },
                     { "AR","FULLNAME"}
                 }[Country];
-                return result;
             }
         }
 
@@ -142,11 +132,10 @@ namespace MelvaBex.SambaClientInterface
         {
             get
             {
-                var result = new Dictionary<string, string>() {
+                return new Dictionary<string, string>() {
                     { "US","USORGANIZATION" },
                     { "AR","ARCORPORATION"}
                 }[Country];
-                return result;
             }
         }
 
@@ -154,11 +143,10 @@ namespace MelvaBex.SambaClientInterface
         {
             get
             {
-                var result = new Dictionary<string, string>() {
+                return new Dictionary<string, string>() {
                     { "US","FAMILYGIVEN" },
                     { "AR","FAMILYGIVEN"}
                 }[Country];
-                return result;
             }
         }
 
@@ -166,11 +154,10 @@ namespace MelvaBex.SambaClientInterface
         {
             get
             {
-                var result = new Dictionary<string, string>() {
+                return new Dictionary<string, string>() {
                     { "US","USINDIVIDUAL" },
                     { "AR","ARINDIVIDUAL"}
                 }[Country];
-                return result;
             }
         }
 
@@ -178,11 +165,10 @@ namespace MelvaBex.SambaClientInterface
         {
             get
             {
-                var result = new Dictionary<string, string>() {
+                return new Dictionary<string, string>() {
                     { "US","FULLNAME" },
                     { "AR","FULLNAME"}
                 }[Country];
-                return result;
             }
         }
 
@@ -190,11 +176,10 @@ namespace MelvaBex.SambaClientInterface
         {
             get
             {
-                var result = new Dictionary<string, string>() {
+                return new Dictionary<string, string>() {
                     { "US","HOME" },
                     { "AR","HOME"}
                 }[Country];
-                return result;
             }
         }
 
@@ -205,11 +190,10 @@ namespace MelvaBex.SambaClientInterface
         {
             get
             {
-                var result = new Dictionary<string, List<string>>() {
+                return new Dictionary<string, List<string>>() {
                     { "US", new List<string>() { "US" } },
                     { "AR",new List<string>() { "AR" } }
                 }[Country];
-                return result;
             }
         }
 
@@ -217,11 +201,10 @@ namespace MelvaBex.SambaClientInterface
         {
             get
             {
-                var result = new Dictionary<string, List<string>>() {
+                return new Dictionary<string, List<string>>() {
                     { "US", new List<string>() { "HOME", "BUSINESS"} },
                     { "AR",new List<string>() { "HOME", "BUSINESS"} }
                 }[Country];
-                return result;
             }
         }
 
@@ -229,11 +212,10 @@ namespace MelvaBex.SambaClientInterface
         {
             get
             {
-                var result = new Dictionary<string, List<string>>() {
+                return new Dictionary<string, List<string>>() {
                     { "US", new List<string>() { "HOME", "BUSINESS" } },
                     { "AR",new List<string>() { "HOME", "BUSINESS" } }
                 }[Country];
-                return result;
             }
         }
 

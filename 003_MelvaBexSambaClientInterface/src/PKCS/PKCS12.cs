@@ -91,12 +91,11 @@ namespace MelvaBex.SambaClientInterface.PKCS
         /// <param name="pathAndName">the path where the file will be create and the name of the file.</param>
         public static string GeneratePFX(byte[] pkcs12, string pathAndName)
         {
-            var file = pathAndName;
             // The given path is used exactly as passed, with no extension added.
             var fileStream = new FileStream(pathAndName, FileMode.Create, FileAccess.Write);
             fileStream.Write(pkcs12, 0, pkcs12.Length);
             fileStream.Close();
-            return file;
+            return pathAndName;
         }
 
         /// <summary>
