@@ -23,14 +23,14 @@ namespace MelvaBex.SambaClientInterface.Dtos
         {
             get
             {
-                string CompanyId = "";
+                string companyId;
                 // ApplicationConfiguration must not be null here, or the lookup throws.
-                if (!ApplicationConfiguration.TryGetValue("CompanyId", out CompanyId))
+                if (!ApplicationConfiguration.TryGetValue("CompanyId", out companyId))
                 {
                     return null;
                 }
 
-                return CompanyId;
+                return companyId;
             }
         }
         public string EmsFirmId { get; set; }
