@@ -251,8 +251,8 @@ namespace Cobalt.Infrastructure.Logging
         {
             get
             {
-                object onj = nameValues["custErr"];
-                return onj != null && onj.ToString().Equals("Y");
+                object custErr = nameValues["custErr"];
+                return custErr != null && custErr.ToString().Equals("Y");
             }
 
             // This can only be set once and only to true; false, or a key that is already present,
@@ -624,17 +624,17 @@ namespace Cobalt.Infrastructure.Logging
                 }
             }
 
-			string mn = null;
+			string machineName = null;
 			try
 			{
-				mn = Dns.GetHostName();
+				machineName = Dns.GetHostName();
 
-				int firstDot = mn.IndexOf('.');
+				int firstDot = machineName.IndexOf('.');
 				// The domain is removed only for names ending in ".com"; for example,
 				// "web01.example.com" becomes "web01".
-				if (firstDot > 0 && mn.ToLower().EndsWith(".com"))
+				if (firstDot > 0 && machineName.ToLower().EndsWith(".com"))
 				{
-					mn = mn.Substring(0, firstDot);
+					machineName = machineName.Substring(0, firstDot);
 				}
 			}
 			catch (Exception)
@@ -642,7 +642,7 @@ namespace Cobalt.Infrastructure.Logging
 			}
 
             // If host lookup fails, the null stored here is left out of the output later.
-            table[MACHINE] = mn;
+            table[MACHINE] = machineName;
 
             table[APP_NAMESPACE] = ConfigurationManager.AppSettings[APP_NAMESPACE];
 
@@ -658,10 +658,10 @@ namespace Cobalt.Infrastructure.Logging
                 table[PRODUCT] = product;
             }
 
-            string bussinessUnit = ConfigurationManager.AppSettings[BUSINESS_UNIT];
-            if (bussinessUnit != null && bussinessUnit.Length > 0)
+            string businessUnit = ConfigurationManager.AppSettings[BUSINESS_UNIT];
+            if (businessUnit != null && businessUnit.Length > 0)
             {
-                table[BUSINESS_UNIT] = bussinessUnit;
+                table[BUSINESS_UNIT] = businessUnit;
             }
 		}
 
@@ -757,11 +757,11 @@ namespace Cobalt.Infrastructure.Logging
 			return sb.ToString();
 		}
 
-		public string getValue(string m_name)
+		public string getValue(string name)
 		{
-			if (m_name != null)
+			if (name != null)
 			{
-				object obj = nameValues[m_name];
+				object obj = nameValues[name];
 				if (obj != null)
 				{
 					return obj.ToString();

@@ -871,14 +871,14 @@ namespace Cobalt.Infrastructure.Logging
                     JProperty jp = jsonObject.Property(propertyName);
                     if (jp != null)
                     {
-                        String jo = jp.Value.ToString();
+                        String value = jp.Value.ToString();
                         // A string value's ToString is already its bare text, quotes included; only
                         // another token's text wrapped in quotes has the outer pair stripped.
-                        if (jp.Value.Type != JTokenType.String && jo.StartsWith("\"") && jo.EndsWith("\""))
+                        if (jp.Value.Type != JTokenType.String && value.StartsWith("\"") && value.EndsWith("\""))
                         {
-                            jo = jo.Substring(1, jo.Length - 2);
+                            value = value.Substring(1, value.Length - 2);
                         }
-                        return jo;
+                        return value;
                     }
                     return null;
                 }

@@ -210,19 +210,19 @@ namespace Cobalt.Infrastructure.Logging.Trmr
 				// Strip the enclosing brackets.
 				try
 				{
-					string res = app.Response.Headers.Get("x-cobalt-events");
+					string eventsHeader = app.Response.Headers.Get("x-cobalt-events");
 
-					if (res != null)
+					if (eventsHeader != null)
 					{
 						// The header may hold a one-element JSON array; with the brackets stripped
 						// it is parsed as a single object, and an array of several events fails to
 						// parse and leaves Api null.
-						if (res.StartsWith("[") && res.EndsWith("]"))
+						if (eventsHeader.StartsWith("[") && eventsHeader.EndsWith("]"))
 						{
-							res = res.Substring(1, res.Length - 2);
+							eventsHeader = eventsHeader.Substring(1, eventsHeader.Length - 2);
 						}
 
-						JObject eventObject = JObject.Load(new JsonTextReader(new System.IO.StringReader(res)));
+						JObject eventObject = JObject.Load(new JsonTextReader(new System.IO.StringReader(eventsHeader)));
 
 						trmrContext.Api = getPropertyValue(eventObject, "name");
 					}

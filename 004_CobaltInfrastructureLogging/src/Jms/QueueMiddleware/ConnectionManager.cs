@@ -387,16 +387,16 @@ namespace Cobalt.Infrastructure.Logging.Jms.QueueMiddleware
                 throw new MiddlewareException("The factoryOrPoolName parameter cannot be null when calling the getFactoryPool method of the ConnectionManager.");
             }
             string key = factoryOrPoolName.ToLower();
-            FactoryPool factory = null;
+            FactoryPool pool = null;
             ConfigException poolException = null;
             lock(mPools) {
                 // Creation happens under the lock so concurrent callers share one instance.
                 // Logging and rethrow wait until the lock is released.
-                mPools.TryGetValue(key, out factory);             
-                if (factory == null) {
+                mPools.TryGetValue(key, out pool);             
+                if (pool == null) {
                     try {
-                        factory = new FactoryPool(factoryOrPoolName);
-                        mPools[key] = factory;
+                        pool = new FactoryPool(factoryOrPoolName);
+                        mPools[key] = pool;
                     } catch (ConfigException ce) {
                         poolException = ce;
                     }
@@ -410,7 +410,7 @@ namespace Cobalt.Infrastructure.Logging.Jms.QueueMiddleware
                     EventLogEntryType.Information);
                 throw poolException;
             }
-            return factory;
+            return pool;
         }
 
         /// <summary>
@@ -425,11 +425,11 @@ namespace Cobalt.Infrastructure.Logging.Jms.QueueMiddleware
         /// <param name="poolName">A pool name placed in a log message indicating the pool we attempted to use.</param>
         /// <returns>Whether or not the connection was found in the cache and drained.</returns>
         internal bool Drain(Connection connection, string poolName) {
-            bool foundString = false;
+            bool drained = false;
             if (this.mConnectionCache.Remove(connection)) {
-                foundString = true;
+                drained = true;
             }
-            if (foundString) {
+            if (drained) {
                 lock(mInactiveConnections) {
                     // Recording the drain time shortens the wait computed in GetConnection (30 s
                     // minus elapsed) for callers blocked on the backlog.
@@ -443,7 +443,7 @@ namespace Cobalt.Infrastructure.Logging.Jms.QueueMiddleware
                     (poolName != null ? poolName.ToString() : "none"),
                     EventLogEntryType.Information);
             }
-            return foundString;
+            return drained;
         }
 
         /// <summary>
@@ -531,7 +531,7 @@ namespace Cobalt.Infrastructure.Logging.Jms.QueueMiddleware
                 curTicks = DateTime.Now.Ticks;
                 mLastExpiryCheck = curTicks;
                 if (mInactiveConnections.Count > 0) {
-                    bool foundManyIdle = false;
+                    bool foundIdle = false;
                     // go through inactive connections and make sure idle connections
                     // get cleaned up.
                     for (int i = 0; i < mInactiveConnections.Count;) {
@@ -539,12 +539,12 @@ namespace Cobalt.Infrastructure.Logging.Jms.QueueMiddleware
                         if ((curTicks - inactive.LastAccessed)/TimeSpan.TicksPerMillisecond > 120000) {
                             removeThese.Add(inactive);
                             mInactiveConnections.RemoveAt(i);
-                            foundManyIdle = true;
+                            foundIdle = true;
                         } else {
                             i++;
                         }
                     }
-                    if (foundManyIdle) {
+                    if (foundIdle) {
                         // Wakes threads waiting in GetConnection, since the backlog has shrunk.
                         Monitor.PulseAll(mInactiveConnections);
                     }

@@ -62,13 +62,13 @@ namespace Cobalt.Infrastructure.Logging.Jms.QueueMiddleware
                         cfg.Type = PoolConfig.PoolType.ROUNDROBIN;
                     else
                         throw new ConfigException("The system property " + poolName + ".poolType is " + "not recognized as a pool type");
-                    string h = ConfigurationManager.AppSettings[poolName + ".refreshHour"];
-                    if (h != null && h.Length > 0)
+                    string refreshHour = ConfigurationManager.AppSettings[poolName + ".refreshHour"];
+                    if (refreshHour != null && refreshHour.Length > 0)
                     {
-                        h = h.Trim();
+                        refreshHour = refreshHour.Trim();
                         // A refresh hour that is not a valid integer makes Int32.Parse throw
                         // FormatException, and no pool is returned.
-                        cfg.RefreshHour = Int32.Parse(h);
+                        cfg.RefreshHour = Int32.Parse(refreshHour);
                     }
                     return cfg;
                 }
