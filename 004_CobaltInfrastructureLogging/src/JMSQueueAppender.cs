@@ -175,7 +175,7 @@ namespace Cobalt.Infrastructure.Logging
 				now = DateTime.Now.Ticks;					// as of 100 nano seconds
 
 				// While the pause is running every event is dropped without trying to send it.
-				if (((now - mLastFailureTimeStamp) / 10000) < mThrowAwayTimeAfterConnFailures)	// converting to millis
+				if (((now - mLastFailureTimeStamp) / TimeSpan.TicksPerMillisecond) < mThrowAwayTimeAfterConnFailures)	// converting to millis
 				{
 					return;
 				}

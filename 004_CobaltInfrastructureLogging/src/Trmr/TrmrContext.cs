@@ -406,7 +406,7 @@ namespace Cobalt.Infrastructure.Logging.Trmr
 			// The log function for the appender gives us the timestamp in the
 			// form we need it.
 			DateTime t = DateTime.UtcNow;
-			this.mStartTime = (t.Ticks - 621355968000000000L) / 10000;
+			this.mStartTime = (t.Ticks - 621355968000000000L) / TimeSpan.TicksPerMillisecond;
 		}
 
 
@@ -420,7 +420,7 @@ namespace Cobalt.Infrastructure.Logging.Trmr
 			// The log function for the appender gives us the timestamp in the
 			// form we need it.
 			DateTime t = DateTime.UtcNow;
-			long time = (t.Ticks - 621355968000000000L) / 10000;
+			long time = (t.Ticks - 621355968000000000L) / TimeSpan.TicksPerMillisecond;
 			// Both ends come from the wall clock, so a clock adjustment during the request can
 			// make this negative or inflated.
 			this.mResponseTime = time - this.mStartTime;

@@ -536,7 +536,7 @@ namespace Cobalt.Infrastructure.Logging.Jms.QueueMiddleware
                     // get cleaned up.
                     for (int i = 0; i < mInactiveConnections.Count;) {
                         Connection inactive = mInactiveConnections[i];
-                        if ((curTicks - inactive.LastAccessed)/TimeSpan.TicksPerMillisecond > 120000) {
+                        if ((curTicks - inactive.LastAccessed)/TimeSpan.TicksPerMillisecond > MAX_INACTIVE_TIME) {
                             removeThese.Add(inactive);
                             mInactiveConnections.RemoveAt(i);
                             foundIdle = true;
