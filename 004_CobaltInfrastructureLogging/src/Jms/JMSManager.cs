@@ -36,8 +36,7 @@ namespace Cobalt.Infrastructure.Logging.Jms
 				throw new ArgumentException("Queue connection name (" + queueConnectionName + ") and queue name (" + queueName + ") must both be valued");
 			}
 
-			JMSQueueProducer queueProducer = new JMSQueueProducer(queueConnectionName, queueName);
-			return queueProducer;
+			return new JMSQueueProducer(queueConnectionName, queueName);
 		}
 
 		/// <summary>
@@ -112,8 +111,7 @@ namespace Cobalt.Infrastructure.Logging.Jms
 				throw new ArgumentException("Queue connection name (" + queueConnectionName + ") and queue name (" + queueName + ") must both be valued");
 			}
 
-			JMSQueueConsumer queueConsumer = new JMSQueueConsumer(queueConnectionName, queueName);
-			return queueConsumer;
+			return new JMSQueueConsumer(queueConnectionName, queueName);
 		}
 
 		/// <summary>

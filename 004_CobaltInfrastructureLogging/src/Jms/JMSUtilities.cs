@@ -217,7 +217,6 @@ namespace Cobalt.Infrastructure.Logging.Jms
 		internal static string[] getQueueConnectionNamesFromPool(string queueConnectionPoolName)
 		{
 			string qcons;
-			string[] ret;
 
 			qcons = ConfigurationManager.AppSettings[queueConnectionPoolName + ".queueConnections"];
 			if (qcons != null)
@@ -228,8 +227,7 @@ namespace Cobalt.Infrastructure.Logging.Jms
 					char[] splitter = {'|'};
 					// The names are separated by '|' and are not trimmed one by one, so spaces
 					// around a '|' remain part of the names.
-					ret = qcons.Split(splitter);
-					return ret;
+					return qcons.Split(splitter);
 				}
 				else
 					throw new Exception("Queue connection pool " + queueConnectionPoolName + " has no queue connections defined");

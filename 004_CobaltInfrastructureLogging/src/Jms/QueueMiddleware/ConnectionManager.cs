@@ -440,7 +440,7 @@ namespace Cobalt.Infrastructure.Logging.Jms.QueueMiddleware
                 WindowsEventWriter.Write("Jms.QueueMiddleware.ConnectionManager.Drain: " +
                     "MQConnectionDrained -- drained queue manager factory " + 
                     connection.ConnectionFactoryName + ": poolName=" +
-                    (poolName != null ? poolName.ToString() : "none"),
+                    (poolName != null ? poolName : "none"),
                     EventLogEntryType.Information);
             }
             return drained;

@@ -117,11 +117,11 @@ namespace Cobalt.Infrastructure.Logging.Jms.QueueMiddleware
             // name.
             if (qname != null)
             {
-                destination = (IBM.XMS.IDestination)xff.CreateQueue(qname);
+                destination = xff.CreateQueue(qname);
             }
             else
             {
-                destination = (IBM.XMS.IDestination)xff.CreateQueue(queueName.ToUpper());
+                destination = xff.CreateQueue(queueName.ToUpper());
             }
 
             destination.SetIntProperty("deliveryMode", -2);
