@@ -8,11 +8,11 @@ namespace Cobalt.Infrastructure.Logging.Jms.QueueMiddleware
     /// </summary>
     class ConfigException : Exception
     {
-        public ConfigException(String explaination, Exception cause) : base(explaination, cause)
+        public ConfigException(String explanation, Exception cause) : base(explanation, cause)
         { //nothing
         }
 
-        public ConfigException(String explaination) : base(explaination)
+        public ConfigException(String explanation) : base(explanation)
         { //nothing
         }
     }

@@ -8,8 +8,8 @@ namespace Cobalt.Infrastructure.Logging.Jms.QueueMiddleware
     /// </summary>
     public class MiddlewareException : Exception
     {
-        public MiddlewareException(string explaination, Exception cause) : base(explaination, cause) { }
+        public MiddlewareException(string explanation, Exception cause) : base(explanation, cause) { }
 
-        public MiddlewareException(string explaination) : base(explaination) { }
+        public MiddlewareException(string explanation) : base(explanation) { }
     }
 }

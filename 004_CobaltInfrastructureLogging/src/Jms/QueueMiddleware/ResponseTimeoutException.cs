@@ -7,8 +7,8 @@ namespace Cobalt.Infrastructure.Logging.Jms.QueueMiddleware
     /// </summary>
     class ResponseTimeoutException : Exception
     {
-        public ResponseTimeoutException(string explaination, Exception cause) : base(explaination, cause) { }
+        public ResponseTimeoutException(string explanation, Exception cause) : base(explanation, cause) { }
 
-        public ResponseTimeoutException(string explaination) : base(explaination) { }
+        public ResponseTimeoutException(string explanation) : base(explanation) { }
     }
 }
