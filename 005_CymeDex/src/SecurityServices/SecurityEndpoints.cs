@@ -75,8 +75,7 @@ namespace CymeDex.SecurityServices
         public static bool CurrentTokenIsValid()
         {
             var response = GetCurrentTokenValidity();
-            var valid = (response != null && !string.IsNullOrEmpty(response.PrismGuid));
-            return valid;
+            return response != null && !string.IsNullOrEmpty(response.PrismGuid);
         }
 
         /// <summary>

@@ -28,12 +28,10 @@ namespace CymeDex.DMS.CertificatePassword {
         public event PropertyChangedEventHandler PropertyChanged;
 
         private void RouteSubmitEvent(EventHandler<SubmitEventArgs> eventHandler, SubmitEventArgs args = null) {
-            EventHandler<SubmitEventArgs> handler = eventHandler;
-
             // The delegate was read once when passed in, so a subscriber leaving now cannot null
             // it mid-call.
-            if (handler != null) {
-                handler(this, args);
+            if (eventHandler != null) {
+                eventHandler(this, args);
             }
         }
 

@@ -41,9 +41,8 @@ namespace CymeDex.DMS.CertificateSchema
         #region Events 
         private void RouteSubmitEvent(EventHandler<SubmitEventArgs> eventHandler, SubmitEventArgs args = null)
         {
-            EventHandler<SubmitEventArgs> handler = eventHandler;
             // With no subscribers, nothing is raised.
-            handler?.Invoke(this, args);
+            eventHandler?.Invoke(this, args);
         }
         #endregion
 

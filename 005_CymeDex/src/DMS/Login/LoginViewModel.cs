@@ -84,9 +84,8 @@ namespace CymeDex.DMS.Login
 
         private void RouteLoginEvent(EventHandler<LoginEventArgs> eventHandler, LoginEventArgs args = null)
         {
-            var handler = eventHandler;
-            if (handler != null)
-                handler(this, args);
+            if (eventHandler != null)
+                eventHandler(this, args);
         }
 
         /// <summary>
@@ -172,8 +171,7 @@ namespace CymeDex.DMS.Login
         {
             get
             {
-                var output = Model.Username;
-                return output;
+                return Model.Username;
             }
             set
             {

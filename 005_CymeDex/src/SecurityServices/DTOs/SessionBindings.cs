@@ -19,9 +19,7 @@ namespace CymeDex.SecurityServices.DTOs
         {
             get
             {
-                var val = "";
-                // TryGetValue always overwrites val, so the initial "" is never returned.
-                return ApplicationConfiguration.TryGetValue("CompanyId", out val) ? val : null;
+                return ApplicationConfiguration.TryGetValue("CompanyId", out var val) ? val : null;
             }
         }
 
