@@ -24,8 +24,8 @@ namespace CymeDex.DMS
         /// </summary>
         public static Version GetVersion()
         {
-            var culture = CultureInfo.CurrentCulture.ToString().Split('-');
-            var url = $"{AuthorizationSingleton.Instance.Domain}{string.Format(PrintUrl, culture[1] + "-" + culture[0]).ToLower()}/{VersionFilename}";
+            var cultureParts = CultureInfo.CurrentCulture.ToString().Split('-');
+            var url = $"{AuthorizationSingleton.Instance.Domain}{string.Format(PrintUrl, cultureParts[1] + "-" + cultureParts[0]).ToLower()}/{VersionFilename}";
 
             using (HttpResponseMessage response = new HttpClientWrapper().Get(url))
             {

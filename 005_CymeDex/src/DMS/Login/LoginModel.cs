@@ -76,10 +76,10 @@ namespace CymeDex.DMS.Login
             {
                 // WritePassToRegistry receives a decrypted padded copy, while _password itself
                 // stays encrypted.
-                var crypted = new byte[_password.Length];
-                _password.CopyTo(crypted, 0);
-                SecurityManager.DecryptInMemoryData(crypted, MemoryProtectionScope.SameLogon);
-                SecurityManager.WritePassToRegistry(crypted);
+                var decryptedData = new byte[_password.Length];
+                _password.CopyTo(decryptedData, 0);
+                SecurityManager.DecryptInMemoryData(decryptedData, MemoryProtectionScope.SameLogon);
+                SecurityManager.WritePassToRegistry(decryptedData);
 
                 if (String.IsNullOrEmpty(_username))
                     RegistryAccessor.RemoveFromRegistry("Username");

@@ -62,20 +62,20 @@ namespace CymeDex.SOLRIFEN.CertificatePassword
         /// <summary>
         /// Show or hide the Regenerate pfx file UI elements
         /// </summary>
-        /// <param name="xShow"></param>
-        private void SeeRegeneratePfxElements(Visibility xShow) {
-            btn_loadCertificate.Visibility = xShow;
-            txt_CerPath.Visibility = xShow;
-            txt_Confirm_Password.Visibility = xShow;
-            Lbl_Confirm_Password.Visibility = xShow;
-            Lbl_ForgotPass.Visibility = xShow == Visibility.Visible ? Visibility.Hidden : Visibility.Visible;
+        /// <param name="visibility"></param>
+        private void SeeRegeneratePfxElements(Visibility visibility) {
+            btn_loadCertificate.Visibility = visibility;
+            txt_CerPath.Visibility = visibility;
+            txt_Confirm_Password.Visibility = visibility;
+            Lbl_Confirm_Password.Visibility = visibility;
+            Lbl_ForgotPass.Visibility = visibility == Visibility.Visible ? Visibility.Hidden : Visibility.Visible;
             // Regenerate mode pushes Submit and Cancel down below the certificate path box. Top
             // and bottom move by the same 63, from 149 and 100 to 212 and 37, so the label height
             // stays the same.
-            double yVisible = xShow == Visibility.Hidden ? 149 : 212;
-            double yNotVisible = xShow == Visibility.Hidden ? 100 : 37;
-            lbl_Submit.Margin = new Thickness(26, yVisible, 169, yNotVisible);
-            lbl_Cancel.Margin = new Thickness(163, yVisible, 32, yNotVisible);
+            double top = visibility == Visibility.Hidden ? 149 : 212;
+            double bottom = visibility == Visibility.Hidden ? 100 : 37;
+            lbl_Submit.Margin = new Thickness(26, top, 169, bottom);
+            lbl_Cancel.Margin = new Thickness(163, top, 32, bottom);
         }
 
         /// <summary>
@@ -171,8 +171,8 @@ namespace CymeDex.SOLRIFEN.CertificatePassword
                         X509Certificate cerFile = new X509Certificate(txt_CerPath.Text);
                         // The new key file is protected with the password just typed, and the upload
                         // sends the certificate's own expiration date with it.
-                        var encodedByte = PKCS12.GeneratePkcs12(txt_Password.Password, cerFile); 
-                        await mainModel.UpdateCertificateStatus("CLOSED", "Certificate Generated", encodedByte, DateTime.Parse(cerFile.GetExpirationDateString()), 3);
+                        var pkcs12 = PKCS12.GeneratePkcs12(txt_Password.Password, cerFile); 
+                        await mainModel.UpdateCertificateStatus("CLOSED", "Certificate Generated", pkcs12, DateTime.Parse(cerFile.GetExpirationDateString()), 3);
                         mainModel.DownloadCertificate();
                         // The panel only returns to password entry after the status update and the
                         // download are done.
