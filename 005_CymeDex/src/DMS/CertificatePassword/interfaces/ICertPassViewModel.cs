@@ -1,12 +1,11 @@
 using System;
 using System.Windows.Input;
-using CymeDex.DMS.CertificateSchema;
 
 namespace CymeDex.DMS.CertificatePassword.interfaces
 {
     /// <summary>
-    /// Submit and cancel end the dialog; both events use SubmitEventArgs, so handlers can read
-    /// CertSchema either way.
+    /// Submit and cancel end the dialog; both events use CertificatePassword.SubmitEventArgs, whose
+    /// CertPass carries the password on submit.
     /// </summary>
     public interface ICertPassViewModel
     {
