@@ -89,7 +89,7 @@ namespace CymeDex.SecurityServices
             {
                 return new HttpClientWrapper().Get<SecurityResponse>(url);
             }
-            catch (Exception ex)
+            catch (Exception)
             {
                 return null;
             }
@@ -105,7 +105,7 @@ namespace CymeDex.SecurityServices
                 string url = $"{Domain}/api/security/v1/session-bindings";
                 return new HttpClientWrapper().Get<SessionBindings>(url);
             }
-            catch (Exception ex)
+            catch (Exception)
             {
                 return null;
             }
