@@ -195,7 +195,7 @@ namespace CymeDex.SOLRIFEN.CertificatePassword
         #region Events
 
         /// <summary>
-        /// She is listening keyboard pressures
+        /// Listens for key presses on the password field
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="e"></param>
@@ -323,7 +323,7 @@ namespace CymeDex.SOLRIFEN.CertificatePassword
         }
 
         /// <summary>
-        /// Change border dolor of a text box
+        /// Change border color of a text box
         /// </summary>
         /// <param name="r"></param>
         /// <param name="g"></param>
