@@ -75,8 +75,7 @@ namespace CymeDex.SecurityServices
         public static bool CurrentTokenIsValid()
         {
             var response = GetCurrentTokenValidity();
-            var valid = (response != null && !string.IsNullOrEmpty(response.PrismGuid));
-            return valid;
+            return response != null && !string.IsNullOrEmpty(response.PrismGuid);
         }
 
         /// <summary>
@@ -90,7 +89,7 @@ namespace CymeDex.SecurityServices
             {
                 return new HttpClientWrapper().Get<SecurityResponse>(url);
             }
-            catch (Exception ex)
+            catch (Exception)
             {
                 return null;
             }
@@ -106,7 +105,7 @@ namespace CymeDex.SecurityServices
                 string url = $"{Domain}/api/security/v1/session-bindings";
                 return new HttpClientWrapper().Get<SessionBindings>(url);
             }
-            catch (Exception ex)
+            catch (Exception)
             {
                 return null;
             }
