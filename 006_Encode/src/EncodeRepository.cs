@@ -44,7 +44,7 @@ namespace Encode
             // ServicePointManager is process-wide, so this callback replaces any earlier one for
             // every HTTPS call in the application, not only for this service.
             System.Net.ServicePointManager.ServerCertificateValidationCallback = new RemoteCertificateValidationCallback(
-                    delegate (object senderX, X509Certificate certificate, X509Chain chain,
+                    delegate (object sender, X509Certificate certificate, X509Chain chain,
                                 SslPolicyErrors sslPolicyErrors)
                     {
                         // Accepts the server certificate only when chain, name and availability
@@ -64,7 +64,7 @@ namespace Encode
             // Same process-wide callback as the parameterless constructor, so the last repository
             // constructed decides the policy.
             System.Net.ServicePointManager.ServerCertificateValidationCallback = new RemoteCertificateValidationCallback(
-                    delegate (object senderX, X509Certificate certificate, X509Chain chain,
+                    delegate (object sender, X509Certificate certificate, X509Chain chain,
                                 SslPolicyErrors sslPolicyErrors)
                     {
                         return sslPolicyErrors == SslPolicyErrors.None;
