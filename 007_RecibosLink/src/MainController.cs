@@ -68,7 +68,7 @@ namespace RecibosLink
         /// <summary>
         /// The certificate schema id that signs without asking for a password.
         /// </summary>
-        private const int DirectSignCertificateSchemaId = 2;
+        private const int DirectSignCertificateSchemaId = (int)CertificateSchemaType.Token;
 
         /// <summary>
         /// Holds one of the prefix constants. It selects what runs after the password or schema
@@ -720,7 +720,7 @@ namespace RecibosLink
                 await Task.Run(() => repo.UploadRequest(subscription.Subscriber.Cuil.ToString(),
                     subscription.Company.Cuit, EncodeCompanyID, md5, "B"));
                 verifyModelIntances();
-                await _model.UpdateCertificateStatus("IN_PROGRESS", "Certificate request send and waiting for approval", 3);
+                await _model.UpdateCertificateStatus("IN_PROGRESS", "Certificate request send and waiting for approval", (int)CertificateSchemaType.WebService);
                 _view.SetCertificateStatus(_model.CertificateRequestStatus);
             }
             catch (Exception e)
@@ -948,10 +948,10 @@ namespace RecibosLink
                         var certData = new X509Certificate(pkcs12, password);
                         if (_model.IsEmployerUser)
                             await _model.UpdateCertificateEmployerStatus("CLOSED", "Certificate Generated", pkcs12,
-                            DateTime.Parse(certData.GetExpirationDateString()), 3);
+                            DateTime.Parse(certData.GetExpirationDateString()), (int)CertificateSchemaType.WebService);
                         else
                             await _model.UpdateCertificateStatus("CLOSED", "Certificate Generated", pkcs12,
-                            DateTime.Parse(certData.GetExpirationDateString()), 3);
+                            DateTime.Parse(certData.GetExpirationDateString()), (int)CertificateSchemaType.WebService);
                     }
                     else if (userAgrees == MessageBoxResult.No)
                     {

@@ -29,7 +29,7 @@ namespace Backend.Tests.Recibos
         {
             var model = SignIn(server, Employee);
             var (pkcs12, certificate) = Pfx("CN=Juan Worker, C=AR", DateTime.UtcNow.AddYears(1), "Secret-1");
-            await model.UpdateCertificateStatus("CLOSED", "Certificate Generated", pkcs12, DateTime.Now.AddYears(1), 1);
+            await model.UpdateCertificateStatus("CLOSED", "Certificate Generated", pkcs12, DateTime.Now.AddYears(1), (int)CertificateSchemaType.File);
             model.DownloadCertificate();
             model.certificatePassword = "Secret-1";
 
@@ -89,7 +89,7 @@ namespace Backend.Tests.Recibos
             await model.UpdateCertificateEmployerStatus("CLOSED", "Token", certificate.GetRawCertData(), DateTime.Now.AddYears(1), (int)CertificateSchemaType.Token);
             model.DownloadCertificateCompany();
             Assert.Equal(certificate.GetRawCertData(), File.ReadAllBytes(certificateFile + ".cer"));
-            await model.UpdateCertificateEmployerStatus("CLOSED", "Certificate Generated", pkcs12, DateTime.Now.AddYears(1), 1);
+            await model.UpdateCertificateEmployerStatus("CLOSED", "Certificate Generated", pkcs12, DateTime.Now.AddYears(1), (int)CertificateSchemaType.File);
             model.DownloadCertificateCompany();
             Assert.Equal(pkcs12, File.ReadAllBytes(certificateFile + ".pfx"));
             Assert.Equal("FILE", model.CertificateRequestStatusCompany.CertificateSchema.Code);
@@ -115,7 +115,7 @@ namespace Backend.Tests.Recibos
         {
             var model = SignIn(server, Employer);
             var (pkcs12, certificate) = Pfx("CN=Ana Owner, C=AR", DateTime.UtcNow.AddYears(1), "Secret-4");
-            await model.UpdateCertificateEmployerStatus("CLOSED", "Certificate Generated", pkcs12, DateTime.Now.AddYears(1), 1);
+            await model.UpdateCertificateEmployerStatus("CLOSED", "Certificate Generated", pkcs12, DateTime.Now.AddYears(1), (int)CertificateSchemaType.File);
             model.DownloadCertificateCompany();
             model.certificatePassword = "Secret-4";
             var operationId = Guid.NewGuid();
@@ -158,7 +158,7 @@ namespace Backend.Tests.Recibos
         {
             var model = SignIn(server, Employee);
             var (pkcs12, certificate) = Pfx("CN=Juan Worker, C=AR", DateTime.UtcNow.AddYears(1), "Secret-5");
-            await model.UpdateCertificateStatus("CLOSED", "Certificate Generated", pkcs12, DateTime.Now.AddYears(1), 1);
+            await model.UpdateCertificateStatus("CLOSED", "Certificate Generated", pkcs12, DateTime.Now.AddYears(1), (int)CertificateSchemaType.File);
             model.DownloadCertificate();
             model.certificatePassword = "Secret-5";
             var (folder, document) = Store(server, "contract-" + Guid.NewGuid().ToString("N").Substring(0, 8) + ".pdf");
@@ -202,13 +202,13 @@ namespace Backend.Tests.Recibos
             var distinguishedName = HelperMethods.DistiguishedNameDataTableToString(repo.GetDistinguishedName(cuil, cuit, requestId));
             var keys = PKCS10Generator.AsymentricCipherKeyPairGenerator(2048);
             repo.UploadRequest(cuil, cuit, "EMP", PKCS10Generator.GenerateRequest(distinguishedName, EncodeSamples.Provider, EncodeSamples.ConfigBits, keys), "B");
-            await model.UpdateCertificateStatus("IN_PROGRESS", "Certificate request send and waiting for approval", 3);
+            await model.UpdateCertificateStatus("IN_PROGRESS", "Certificate request send and waiting for approval", (int)CertificateSchemaType.WebService);
             Assert.Equal("IN_PROGRESS", model.CertificateRequestStatus.CertificateStatus.Code);
 
             var cer = Org.BouncyCastle.Utilities.Strings.ToUtf8ByteArray(repo.GetMovilCertificate(cuil, cuit, "EMP", requestId));
             var pkcs12 = PKCS12.GeneratePkcs12("Secret-3", new X509Certificate(cer));
             var expiry = DateTime.Parse(new X509Certificate(pkcs12, "Secret-3").GetExpirationDateString());
-            await model.UpdateCertificateStatus("CLOSED", "Certificate Generated", pkcs12, expiry, 3);
+            await model.UpdateCertificateStatus("CLOSED", "Certificate Generated", pkcs12, expiry, (int)CertificateSchemaType.WebService);
             var dir = TempDir();
             PKCS12.GeneratePFX(pkcs12, Path.Combine(dir, "SignPersonalInformation.pfx"));
             HelperMethods.SaveCertificate(cer, Path.Combine(dir, "PersonalCertificate.cer"));
@@ -220,7 +220,7 @@ namespace Backend.Tests.Recibos
             model.DownloadCertificate();
             Assert.Equal(pkcs12, File.ReadAllBytes(Path.Combine(Path.GetTempPath(), "PayslipCertificate.pfx")));
             Assert.Equal("CLOSED", model.CertificateRequestStatus.CertificateStatus.Code);
-            Assert.Equal(3, model.CertificateRequestStatus.CertificateSchema.Id);
+            Assert.Equal((int)CertificateSchemaType.WebService, model.CertificateRequestStatus.CertificateSchema.Id);
             Assert.False(model.CertificateRequestStatus.Expired);
             File.Delete(Path.Combine(Path.GetTempPath(), "PayslipCertificate.pfx"));
         }

@@ -4,6 +4,7 @@ using System.Linq;
 using System.Text;
 using System.Threading.Tasks;
 using Encode.PayslipsAPI;
+using Encode.PayslipsAPI.Enumerations;
 using Newtonsoft.Json.Linq;
 using Org.BouncyCastle.Security.Certificates;
 using RecibosLink;
@@ -27,7 +28,7 @@ namespace Backend.Tests.Recibos
         private async Task<MainModel> Downloaded(byte[] pkcs12, DateTime expiry, string comment = null, bool taltetix = false)
         {
             var model = SignIn(server, Employee);
-            await model.UpdateCertificateStatus("CLOSED", "Certificate Generated", pkcs12, expiry, 1);
+            await model.UpdateCertificateStatus("CLOSED", "Certificate Generated", pkcs12, expiry, (int)CertificateSchemaType.File);
             model.DownloadCertificate();
             model.certificatePassword = "Secret-6";
             (model.ContainerId, model.DocumentId) = Store(server, "rule-" + Guid.NewGuid().ToString("N").Substring(0, 8) + ".pdf");
