@@ -464,7 +464,7 @@ namespace RecibosLink
                     // The value 1 marks an upload failure. Steps run in order: comment, signed
                     // document, then email notification. A failure at any step leads to the
                     // unsigned upload below, so the service still receives the document.
-                    var uploadDocSuccess = 0;
+                    var uploadDocFailed = 0;
 
                     try
                     {
@@ -476,10 +476,10 @@ namespace RecibosLink
                     }
                     catch(Exception)
                     {
-                        uploadDocSuccess = 1;
+                        uploadDocFailed = 1;
                     }
 
-                    if(uploadDocSuccess == 1)
+                    if(uploadDocFailed == 1)
                     {
                         displayError(Resources.UploadingDocException);                        
                         try
@@ -713,12 +713,12 @@ namespace RecibosLink
                     subscription.Company.Cuit, ObjectResponseSendRequest.Respuesta)));
 
                 var keyPair = PKCS10Generator.AsymentricCipherKeyPairGenerator(keyPairLenght);
-                string md5 = PKCS10Generator.GenerateRequest(distinguishedName, CryptographicProvider,
+                string certificateRequest = PKCS10Generator.GenerateRequest(distinguishedName, CryptographicProvider,
                     certificateRequestConfigString, keyPair);
                 // The upload is awaited, so a failure reaches the catch below and the status is
                 // set to IN_PROGRESS only after the request was uploaded.
                 await Task.Run(() => repo.UploadRequest(subscription.Subscriber.Cuil.ToString(),
-                    subscription.Company.Cuit, EncodeCompanyID, md5, "B"));
+                    subscription.Company.Cuit, EncodeCompanyID, certificateRequest, "B"));
                 verifyModelIntances();
                 await _model.UpdateCertificateStatus("IN_PROGRESS", "Certificate request send and waiting for approval", (int)CertificateSchemaType.WebService);
                 _view.SetCertificateStatus(_model.CertificateRequestStatus);

@@ -448,30 +448,30 @@ namespace RecibosLink
 
             // These are the default signature box coordinates. A disagreement comment moves the
             // box sideways only, and the Taltetix layout uses its own pair of values.
-            var location = 250;
-            var heigth = 450;
+            var x = 250;
+            var y = 450;
            
             if (!string.IsNullOrEmpty(DisagreementComment))
             {
-                location = 340;
-                heigth = 450;
+                x = 340;
+                y = 450;
             }
 
             if (IsTaltetix)
             {
-                location = 195;
-                heigth = 532;
+                x = 195;
+                y = 532;
 
                 if (!string.IsNullOrEmpty(DisagreementComment))
                 {
-                    location = 302;
-                    heigth = 532;
+                    x = 302;
+                    y = 532;
                 }
             }
 
             // The signature goes on the last page in a 90 × 45 box.
             var sign = new PdfSignature(doc, doc.Pages[doc.Pages.Count - 1], cert, "Requested");
-            sign.Bounds = new System.Drawing.RectangleF(new System.Drawing.PointF(location, heigth), new System.Drawing.SizeF(90, 45));
+            sign.Bounds = new System.Drawing.RectangleF(new System.Drawing.PointF(x, y), new System.Drawing.SizeF(90, 45));
             sign.IsTag = true;
             sign.DigitalSignerLable = Resources.DigitalSignerLable;
             sign.DigitalSigner = Username;
