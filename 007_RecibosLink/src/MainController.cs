@@ -686,14 +686,14 @@ namespace RecibosLink
 
                 // The es-ES culture decides how numbers and dates are written into the request
                 // XML.
-                string entreFiel = Serializer.ObjectToStringXML<SubscriptionDto>(
+                string subscriptionXml = Serializer.ObjectToStringXML<SubscriptionDto>(
                     subscription, new System.Globalization.CultureInfo("es-ES"));
 
                 string response = string.Empty;
 
                 try
                 {
-                    response = repo.SendRequest(entreFiel);
+                    response = repo.SendRequest(subscriptionXml);
                 }
                 catch (Exception)
                 {

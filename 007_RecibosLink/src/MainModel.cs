@@ -575,7 +575,7 @@ namespace RecibosLink
 
             // The metadata is read only after the upload succeeds, and its modifiedDate is sent
             // with the republish request.
-            StorageV1Dto stora = null;
+            StorageV1Dto storage = null;
             using (var httpClient = HttpHelper.GetHttpClient())
             {
                 httpClient.DefaultRequestHeaders.Accept.Clear();
@@ -604,7 +604,7 @@ namespace RecibosLink
                 try
                 {
                     httpResponse.EnsureSuccessStatusCode();
-                    stora = JsonConvert.DeserializeObject<StorageV1Dto>(
+                    storage = JsonConvert.DeserializeObject<StorageV1Dto>(
                         await httpResponse.Content.ReadAsStringAsync());
                 }
                 catch (Exception ex)
@@ -623,7 +623,7 @@ namespace RecibosLink
                     title = Path.GetFileName(PdfTargetPath),
                     data = new Dictionary<string, object>
                     {
-                        {"modifiedDate", stora.Data.ModifiedDate},
+                        {"modifiedDate", storage.Data.ModifiedDate},
                         {"status", Path.GetFileName(PdfTargetPath).Substring(0, 1)},
                     }
                 };
