@@ -5,7 +5,6 @@ using System.Windows.Threading;
 using CymeDex.DMS.CertificatePassword;
 using CymeDex.DMS.CertificateSchema;
 using CymeDex.DMS.Login;
-using CymeDex.DMS.Login.interfaces;
 using CymeDex.HelperClasses;
 using Encode.PayslipsAPI;
 using RecibosLink.Enums;
@@ -35,7 +34,7 @@ namespace RecibosLink
 
             var loginViewModel = new LoginViewModel();
             loginViewModel.LoginSuccessful += (sender, e) => OnSuccessfulLogin?.Invoke(e.UserId);
-            loginControl.DataContext = (ILoginViewModel)loginViewModel;
+            loginControl.DataContext = loginViewModel;
 
             var certPassViewModel = new CertPassViewModel();
             certPassViewModel.SubmitSuccessful += (sender, e) => OnSuccessfulSubmit?.Invoke(e.CertPass);
