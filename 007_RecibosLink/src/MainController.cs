@@ -68,7 +68,7 @@ namespace RecibosLink
         /// <summary>
         /// The certificate schema id that signs without asking for a password.
         /// </summary>
-        private const int DirectSignCertificateSchemaId = 2;
+        private const int DirectSignCertificateSchemaId = (int)CertificateSchemaType.Token;
 
         /// <summary>
         /// Holds one of the prefix constants. It selects what runs after the password or schema
@@ -464,7 +464,7 @@ namespace RecibosLink
                     // The value 1 marks an upload failure. Steps run in order: comment, signed
                     // document, then email notification. A failure at any step leads to the
                     // unsigned upload below, so the service still receives the document.
-                    var uploadDocSuccess = 0;
+                    var uploadDocFailed = 0;
 
                     try
                     {
@@ -476,10 +476,10 @@ namespace RecibosLink
                     }
                     catch(Exception)
                     {
-                        uploadDocSuccess = 1;
+                        uploadDocFailed = 1;
                     }
 
-                    if(uploadDocSuccess == 1)
+                    if(uploadDocFailed == 1)
                     {
                         displayError(Resources.UploadingDocException);                        
                         try
@@ -686,14 +686,14 @@ namespace RecibosLink
 
                 // The es-ES culture decides how numbers and dates are written into the request
                 // XML.
-                string entreFiel = Serializer.ObjectToStringXML<SubscriptionDto>(
+                string subscriptionXml = Serializer.ObjectToStringXML<SubscriptionDto>(
                     subscription, new System.Globalization.CultureInfo("es-ES"));
 
                 string response = string.Empty;
 
                 try
                 {
-                    response = repo.SendRequest(entreFiel);
+                    response = repo.SendRequest(subscriptionXml);
                 }
                 catch (Exception)
                 {
@@ -713,14 +713,14 @@ namespace RecibosLink
                     subscription.Company.Cuit, ObjectResponseSendRequest.Respuesta)));
 
                 var keyPair = PKCS10Generator.AsymentricCipherKeyPairGenerator(keyPairLenght);
-                string md5 = PKCS10Generator.GenerateRequest(distinguishedName, CryptographicProvider,
+                string certificateRequest = PKCS10Generator.GenerateRequest(distinguishedName, CryptographicProvider,
                     certificateRequestConfigString, keyPair);
                 // The upload is awaited, so a failure reaches the catch below and the status is
                 // set to IN_PROGRESS only after the request was uploaded.
                 await Task.Run(() => repo.UploadRequest(subscription.Subscriber.Cuil.ToString(),
-                    subscription.Company.Cuit, EncodeCompanyID, md5, "B"));
+                    subscription.Company.Cuit, EncodeCompanyID, certificateRequest, "B"));
                 verifyModelIntances();
-                await _model.UpdateCertificateStatus("IN_PROGRESS", "Certificate request send and waiting for approval", 3);
+                await _model.UpdateCertificateStatus("IN_PROGRESS", "Certificate request send and waiting for approval", (int)CertificateSchemaType.WebService);
                 _view.SetCertificateStatus(_model.CertificateRequestStatus);
             }
             catch (Exception e)
@@ -948,10 +948,10 @@ namespace RecibosLink
                         var certData = new X509Certificate(pkcs12, password);
                         if (_model.IsEmployerUser)
                             await _model.UpdateCertificateEmployerStatus("CLOSED", "Certificate Generated", pkcs12,
-                            DateTime.Parse(certData.GetExpirationDateString()), 3);
+                            DateTime.Parse(certData.GetExpirationDateString()), (int)CertificateSchemaType.WebService);
                         else
                             await _model.UpdateCertificateStatus("CLOSED", "Certificate Generated", pkcs12,
-                            DateTime.Parse(certData.GetExpirationDateString()), 3);
+                            DateTime.Parse(certData.GetExpirationDateString()), (int)CertificateSchemaType.WebService);
                     }
                     else if (userAgrees == MessageBoxResult.No)
                     {
