@@ -53,22 +53,22 @@ namespace SOLRIFEN.Drivers.TaskManager
         static extern bool BringWindowToTop(IntPtr hWnd);
 
         /// <summary>
-        /// Both values compared below are thread IDs, the return value of GetWindowThreadProcessId,
-        /// despite the name processID. Attaching the foreground thread's input lets
+        /// Both values compared below are thread IDs, the return value of GetWindowThreadProcessId.
+        /// Attaching the foreground thread's input lets
         /// BringWindowToTop take effect while another application is in front. Detaching right
         /// after keeps the two threads from staying linked.
         /// </summary>
         public void BringToTop(IntPtr h)
         {
             uint uProcessID;
-            uint threadID = GetWindowThreadProcessId(GetForegroundWindow(), out uProcessID);
-            uint processID = GetWindowThreadProcessId(h, out uProcessID);
+            uint foregroundThreadID = GetWindowThreadProcessId(GetForegroundWindow(), out uProcessID);
+            uint windowThreadID = GetWindowThreadProcessId(h, out uProcessID);
 
-            if (threadID != processID)
+            if (foregroundThreadID != windowThreadID)
             {
-                AttachThreadInput(threadID, processID, true);
+                AttachThreadInput(foregroundThreadID, windowThreadID, true);
                 BringWindowToTop(h);
-                AttachThreadInput(threadID, processID, false);
+                AttachThreadInput(foregroundThreadID, windowThreadID, false);
             }
             else
             {
