@@ -144,7 +144,7 @@ namespace SOLRIFEN.Drivers.TaskManager
         {
             // True means only that the process started. Whether the client fetched the data is
             // logged but not returned.
-            bool ret = false;
+            bool started = false;
 
             Log.Instance.WriteWithMethodName("Dumping data to uiprocess [" + uiProcessToRun + "]", nameof(DumpDataToUIProcess));
 
@@ -178,8 +178,8 @@ namespace SOLRIFEN.Drivers.TaskManager
 
                     Log.Instance.WriteWithMethodName($"Starting process [{process.StartInfo.FileName} {process.StartInfo.Arguments}]", nameof(DumpDataToUIProcess));
 
-                    ret = process.Start();
-                    if (ret)
+                    started = process.Start();
+                    if (started)
                     {
                         // The child is told only the base name, so it must append "_" and its own
                         // process Id to find this pipe. The Id keeps concurrent children on
@@ -237,7 +237,7 @@ namespace SOLRIFEN.Drivers.TaskManager
                 }
             }
 
-            return ret;
+            return started;
         }
 
         /// <summary>
