@@ -184,7 +184,7 @@ namespace SOLRIFEN.Drivers.TaskManager
                         // The child is told only the base name, so it must append "_" and its own
                         // process Id to find this pipe. The Id keeps concurrent children on
                         // separate pipes.
-                        string fullPipeName = pipeName + "_" + process.Id.ToString();
+                        string fullPipeName = pipeName + "_" + process.Id;
 
                         Log.Instance.WriteWithMethodName("Creating pipe [" + fullPipeName + "] to dump data to", nameof(DumpDataToUIProcess));
 
@@ -284,9 +284,9 @@ namespace SOLRIFEN.Drivers.TaskManager
 
                         if (x == 0 && length == 4 && new string(buffer, 0, length) == "SIZE")
                         {
-                            Log.Instance.WriteWithMethodName("SIZE requested from pipe, returning SIZE:" + (connectionData.Data.Length).ToString(), nameof(DumpDataToUIProcessCallBack));
+                            Log.Instance.WriteWithMethodName("SIZE requested from pipe, returning SIZE:" + connectionData.Data.Length, nameof(DumpDataToUIProcessCallBack));
 
-                            writer.Write("SIZE:" + (connectionData.Data.Length).ToString());
+                            writer.Write("SIZE:" + connectionData.Data.Length);
                         }
                         else if (x == 1 && length == 4 && new string(buffer, 0, length) == "DATA")
                         {
@@ -322,23 +322,23 @@ namespace SOLRIFEN.Drivers.TaskManager
             {
                 var fileVersion = TaskManager.Instance.Version;
 
-                Log.Instance.WriteWithMethodName($"Checking for updates. Current installed version = {fileVersion.ToString()}", nameof(UpdateAvailable));
+                Log.Instance.WriteWithMethodName($"Checking for updates. Current installed version = {fileVersion}", nameof(UpdateAvailable));
 
                 var remoteVersion = CymeDex.DMS.PrintEndpoints.GetVersion();
 
                 if (null == remoteVersion)
                 {
-                    Log.Instance.WriteWithMethodName($"Checking for updates. Current installed version = {fileVersion.ToString()}", nameof(UpdateAvailable));
+                    Log.Instance.WriteWithMethodName($"Checking for updates. Current installed version = {fileVersion}", nameof(UpdateAvailable));
                     return false;
                 }
                 else if (remoteVersion <= fileVersion)
                 {
-                    Log.Instance.WriteWithMethodName($"No newer version detected [{remoteVersion.ToString()}], skipping update", nameof(UpdateAvailable));
+                    Log.Instance.WriteWithMethodName($"No newer version detected [{remoteVersion}], skipping update", nameof(UpdateAvailable));
                     return false;
                 }
                 else
                 {
-                    Log.Instance.WriteWithMethodName($"Newer version detected [{remoteVersion.ToString()}]", nameof(UpdateAvailable));
+                    Log.Instance.WriteWithMethodName($"Newer version detected [{remoteVersion}]", nameof(UpdateAvailable));
                     return true;
                 }
 
