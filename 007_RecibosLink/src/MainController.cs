@@ -1057,7 +1057,7 @@ namespace RecibosLink
                 _model.ContainerId = signDocumentRequest.FolderId;
                 _model.DocumentId = signDocumentRequest.DocumentId;
                 _model.DisagreementComment = signDocumentRequest.DisagreementComment;
-                _model.IsTaltetix = signDocumentRequest.IsPatagonia;
+                _model.IsPatagonia = signDocumentRequest.IsPatagonia;
                 await _model.DownloadDocument();
                 // Schema 2 signs directly, with no password prompt, and signing starts at once.
                 if (_model.CertificateRequestStatus.CertificateSchema.Id == DirectSignCertificateSchemaId)
@@ -1181,7 +1181,7 @@ namespace RecibosLink
                 _view.LoadingCertificate();
                 _model.ContainerId = signDocumentRequest.FolderId;
                 _model.DocumentId = signDocumentRequest.DocumentId;
-                _model.IsTaltetix = signDocumentRequest.IsPatagonia;
+                _model.IsPatagonia = signDocumentRequest.IsPatagonia;
 
                 await _model.DownloadDocumentDMSAsync(_model.ContainerId, _model.DocumentId);
 
@@ -1261,7 +1261,7 @@ namespace RecibosLink
                     {
                         // Sign, upload, then read back the stored metadata, which is what gets
                         // published.
-                        _model.SignDocumentEmployer(_model.IsTaltetix);
+                        _model.SignDocumentEmployer(_model.IsPatagonia);
                         await _model.UploadDocumentDMSAsync(_model.ContainerId, _model.DocumentId);
 
                         StorageV1Dto document = await _model.GetDocumentMetadataEmployerAsync(_model.ContainerId, _model.DocumentId);

@@ -124,7 +124,7 @@ namespace RecibosLink
         public string certificateSchemaDescription { get; set; }
         public string ContainerId { get; set; }
         public string DocumentId { get; set; }
-        public bool IsTaltetix { get; set; }
+        public bool IsPatagonia { get; set; }
         private string UrlPdf { get; set; }
         public string Token { get; set; }
         private string PdfSourcePath { get; set; }
@@ -447,7 +447,7 @@ namespace RecibosLink
             }
 
             // These are the default signature box coordinates. A disagreement comment moves the
-            // box sideways only, and the Taltetix layout uses its own pair of values.
+            // box sideways only, and the Patagonia layout uses its own pair of values.
             var x = 250;
             var y = 450;
            
@@ -457,7 +457,7 @@ namespace RecibosLink
                 y = 450;
             }
 
-            if (IsTaltetix)
+            if (IsPatagonia)
             {
                 x = 195;
                 y = 532;
@@ -915,7 +915,7 @@ namespace RecibosLink
             PdfTargetPath = PdfSourcePath;
         }
 
-        public void SignDocumentEmployer(bool isTaltetix)
+        public void SignDocumentEmployer(bool isPatagonia)
         {
             // These positions are given in centimetres and converted at 96 units per inch. For
             // example, 17 cm becomes 642.5 and 11.9 cm becomes 449.8.
@@ -923,7 +923,7 @@ namespace RecibosLink
             float x = 17.0f * dpi / 2.54f;
             float y = 11.9f * dpi / 2.54f;
 
-            if (isTaltetix)
+            if (isPatagonia)
             {
                 // In this layout, 18 cm becomes 680.3 and 14.1 cm becomes 532.9.
                 x = 18.0f * dpi / 2.54f;

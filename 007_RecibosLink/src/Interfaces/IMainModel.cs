@@ -87,7 +87,7 @@ namespace RecibosLink.Interfaces
 
         string FileId { get; set; }
 
-        bool IsTaltetix { get; set; }
+        bool IsPatagonia { get; set; }
 
         string DisagreementComment { get; set; }
 
@@ -136,10 +136,10 @@ namespace RecibosLink.Interfaces
         System.Threading.Tasks.Task DownloadDocumentDMSAsync(string containerId, string documentId);
         
         /// <summary>
-        /// The flag is passed in here, separately from the IsTaltetix property, so the two can
+        /// The flag is passed in here, separately from the IsPatagonia property, so the two can
         /// differ.
         /// </summary>
-        void SignDocumentEmployer(bool isTaltetix);
+        void SignDocumentEmployer(bool isPatagonia);
 
         System.Threading.Tasks.Task UploadDocumentDMSAsync(string containerId, string documentId);
 

@@ -25,7 +25,7 @@ namespace Backend.Tests.Recibos
         public RecibosRuleTests(ServerFixture server) => this.server = server;
 
         /// <summary>An employee's model with the payslip downloaded and the certificate given.</summary>
-        private async Task<MainModel> Downloaded(byte[] pkcs12, DateTime expiry, string comment = null, bool taltetix = false)
+        private async Task<MainModel> Downloaded(byte[] pkcs12, DateTime expiry, string comment = null, bool patagonia = false)
         {
             var model = SignIn(server, Employee);
             await model.UpdateCertificateStatus("CLOSED", "Certificate Generated", pkcs12, expiry, (int)CertificateSchemaType.File);
@@ -33,7 +33,7 @@ namespace Backend.Tests.Recibos
             model.certificatePassword = "Secret-6";
             (model.ContainerId, model.DocumentId) = Store(server, "rule-" + Guid.NewGuid().ToString("N").Substring(0, 8) + ".pdf");
             model.DisagreementComment = comment;
-            model.IsTaltetix = taltetix;
+            model.IsPatagonia = patagonia;
             await model.DownloadDocument();
             return model;
         }
@@ -56,9 +56,9 @@ namespace Backend.Tests.Recibos
         [InlineData(null, false, 250, 450)]
         [InlineData(null, true, 195, 532)]
         [InlineData("Not agreed", true, 302, 532)]
-        public async Task TheSignatureBoxMovesWithTheCommentAndTheLayout(string comment, bool taltetix, float x, float y)
+        public async Task TheSignatureBoxMovesWithTheCommentAndTheLayout(string comment, bool patagonia, float x, float y)
         {
-            var model = await Downloaded(Valid.Value.Pkcs12, DateTime.Now.AddYears(1), comment, taltetix);
+            var model = await Downloaded(Valid.Value.Pkcs12, DateTime.Now.AddYears(1), comment, patagonia);
             model.SignDocument();
             var box = AssertSignedBy(File.ReadAllBytes(model.PdfTargetPath), Valid.Value.Certificate);
             Assert.Equal(new[] { x, 595 - y - 45, x + 90, 595 - y }, box);
