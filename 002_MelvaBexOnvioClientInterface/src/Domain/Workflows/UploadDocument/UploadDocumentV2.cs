@@ -1,6 +1,6 @@
 using System;
-using MelvaBex.OnvioClientInterface.Domain.Components;
 using System.Collections.Generic;
+using MelvaBex.OnvioClientInterface.Domain.Components;
 using MelvaBex.OnvioClientInterface.Domain.Models.UploadDocument;
 using MelvaBex.OnvioClientInterface.Domain.Workflows.UploadDocument.Interfaces;
 using MelvaBex.OnvioClientInterface.Exceptions;
