@@ -54,9 +54,8 @@ namespace SOLRIFEN.Drivers.TaskManager
 
         /// <summary>
         /// Both values compared below are thread IDs, the return value of GetWindowThreadProcessId.
-        /// Attaching the foreground thread's input lets
-        /// BringWindowToTop take effect while another application is in front. Detaching right
-        /// after keeps the two threads from staying linked.
+        /// Attaching the foreground thread's input lets BringWindowToTop take effect while another
+        /// application is in front. Detaching right after keeps the two threads from staying linked.
         /// </summary>
         public void BringToTop(IntPtr h)
         {
